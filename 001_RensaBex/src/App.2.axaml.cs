@@ -15,75 +15,69 @@ using System.Threading;
 using System.Collections.Generic;
 using Avalonia.Threading;
 using RensaBex.Lang;
+using RensaBex.Views;
 
 namespace RensaBex;
 
 public partial class App : Application
 {
-    public override void Initialize()
-    {
-        AvaloniaXamlLoader.Load(this);
-    }
+    /// <summary>The startup language, handed to the deferred language check of each main window.</summary>
+    private static string _initialLang = "";
 
     /// <summary>
-    /// Builds the main window for desktop lifetimes. Database migration and the diagnostics run on
+    /// Builds the startup window for desktop lifetimes. Database migration and the diagnostics run on
     /// thread-pool tasks, so creating the window does not wait on file access.
     /// </summary>
-    public override void OnFrameworkInitializationCompleted()
+    private void StartDesktop(IClassicDesktopStyleApplicationLifetime desktop)
     {
-        if (ApplicationLifetime is IClassicDesktopStyleApplicationLifetime desktop)
+        try
         {
-            try
-            {
-                // Localization is set up first because the view model and the migration notices
-                // read translated strings.
-                RensaBex.Lang.LocalizationManager.Instance.Initialize();
+            // Localization is set up first because the view model and the migration notices
+            // read translated strings.
+            RensaBex.Lang.LocalizationManager.Instance.Initialize();
 
-                // NOTE: We DO NOT await MigrateDatabase() here. 
-                // Running it asynchronously in the background prevents Avalonia from freezing if the DB file is locked.
-                _ = Task.Run(() => MigrateDatabase());
+            // NOTE: We DO NOT await MigrateDatabase() here. 
+            // Running it asynchronously in the background prevents Avalonia from freezing if the DB file is locked.
+            _ = Task.Run(() => MigrateDatabase());
 
-                // The startup language is captured here and handed to the deferred language check
-                // below.
-                var initialLang = RensaBex.Lang.LocalizationManager.Instance.CurrentLanguage;
-                
-                var mainViewModel = new MainWindowViewModel();
-                var mainWindow = new MainWindow
-                {
-                    DataContext = mainViewModel
-                };
+            // The startup language is captured here and handed to the deferred language check
+            // below.
+            _initialLang = RensaBex.Lang.LocalizationManager.Instance.CurrentLanguage;
 
-                desktop.MainWindow = mainWindow;
+            // The licence gate: the licence window, or the main window for a stored licence.
+            desktop.MainWindow = BuildStartupWindow(desktop);
 
-                // Posted at Background priority, so it runs after higher-priority work such as
-                // layout and render. The DataContext check skips the calls if the context was
-                // replaced in the meantime.
-                _ = Dispatcher.UIThread.InvokeAsync(() => 
-                {
-                    if (mainWindow.DataContext is MainWindowViewModel vm)
-                    {
-                        vm.RefreshCurrentView();
-                        vm.UpdateFooterStatus();
-                        vm.PerformLanguageCheckIfOnline(initialLang);
-                    }
-                }, Avalonia.Threading.DispatcherPriority.Background);
-
-                // Đẩy linh hoạt print process ra ngoài Background Thread bằng Task.Run để không kẹt Dispatcher UI (Render bôi đen Form)
-                _ = System.Threading.Tasks.Task.Run(() => PrintInitialDiagnostics());
-            }
-            catch (Exception ex)
-            {
-                // On any startup exception, the message and stack trace go to a report file on the
-                // desktop, overwriting an earlier one. The process then exits with code 1.
-                string desktopPath = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
-                string errorText = $"[FATAL XAML ERROR]\nDate: {DateTime.Now}\nMessage: {ex.Message}\n\n{ex.StackTrace}";
-                File.WriteAllText(System.IO.Path.Combine(desktopPath, "RensaBex_Crash_Report.txt"), errorText);
-                
-                Environment.Exit(1);
-            }
+            // Đẩy linh hoạt print process ra ngoài Background Thread bằng Task.Run để không kẹt Dispatcher UI (Render bôi đen Form)
+            _ = System.Threading.Tasks.Task.Run(() => PrintInitialDiagnostics());
         }
+        catch (Exception ex)
+        {
+            // On any startup exception, the message and stack trace go to a report file on the
+            // desktop, overwriting an earlier one. The process then exits with code 1.
+            string desktopPath = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+            string errorText = $"[FATAL XAML ERROR]\nDate: {DateTime.Now}\nMessage: {ex.Message}\n\n{ex.StackTrace}";
+            File.WriteAllText(System.IO.Path.Combine(desktopPath, "RensaBex_Crash_Report.txt"), errorText);
+            
+            Environment.Exit(1);
+        }
+    }
 
-        base.OnFrameworkInitializationCompleted();
+    /// <summary>Queues the first refresh of a new main window.</summary>
+    private static void ScheduleMainWindowRefresh(MainWindow mainWindow)
+    {
+            var initialLang = _initialLang;
+            // Posted at Background priority, so it runs after higher-priority work such as
+            // layout and render. The DataContext check skips the calls if the context was
+            // replaced in the meantime.
+            _ = Dispatcher.UIThread.InvokeAsync(() => 
+            {
+                if (mainWindow.DataContext is MainWindowViewModel vm)
+                {
+                    vm.RefreshCurrentView();
+                    vm.UpdateFooterStatus();
+                    vm.PerformLanguageCheckIfOnline(initialLang);
+                }
+            }, Avalonia.Threading.DispatcherPriority.Background);
     }
 
     /// <summary>

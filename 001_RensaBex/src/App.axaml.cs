@@ -13,7 +13,7 @@ using Microsoft.Extensions.DependencyInjection;
 
 namespace RensaBex;
 
-public class App : Avalonia.Application
+public partial class App : Avalonia.Application
 {
     /// <summary>
     /// Assigned once in OnFrameworkInitializationCompleted and null before that, so nothing may
@@ -35,11 +35,6 @@ public class App : Avalonia.Application
         ThemeChanged?.Invoke();
     }
 
-    public override void Initialize()
-    {
-        AvaloniaXamlLoader.Load(this);
-    }
-
     public override void OnFrameworkInitializationCompleted()
     {
         var services = new ServiceCollection();
@@ -51,7 +46,7 @@ public class App : Avalonia.Application
         // Only the classic desktop lifetime gets a startup window; other lifetimes get none here.
         if (ApplicationLifetime is IClassicDesktopStyleApplicationLifetime desktop)
         {
-            desktop.MainWindow = BuildStartupWindow(desktop);
+            StartDesktop(desktop);
         }
 
         base.OnFrameworkInitializationCompleted();
@@ -67,6 +62,7 @@ public class App : Avalonia.Application
 
         var mainVm = new MainWindowViewModel(licSvc);
         var main   = new MainWindow { DataContext = mainVm };
+        ScheduleMainWindowRefresh(main);
 
         // Verify in the background; show license window only if invalid
         _ = VerifyInBackgroundAsync(licSvc, mainVm, main, desktop);
@@ -116,6 +112,7 @@ public class App : Avalonia.Application
                 var mainVm = new MainWindowViewModel(licSvc);
                 mainVm.ApplyLicenseState(state);
                 var main = new MainWindow { DataContext = mainVm };
+                ScheduleMainWindowRefresh(main);
                 desktop.MainWindow = main;
                 main.Show();
                 win.Close();

@@ -41,7 +41,9 @@ sealed class Program
         var builder = BuildAvaloniaApp();
 
         // Suppress WebView2 COM exceptions (shown as first-chance exceptions)
-        Dispatcher.UIThread.UnhandledException += (_, e) =>
+        // Subscribed once the platform is set up: touching the dispatcher before that leaves it
+        // without a platform loop.
+        builder.AfterSetup(_ => Dispatcher.UIThread.UnhandledException += (_, e) =>
         {
             // Marking these handled keeps the dispatcher running. Any other exception stays
             // unhandled.
@@ -49,7 +51,7 @@ sealed class Program
                 e.Exception is UnauthorizedAccessException ||
                 e.Exception.StackTrace?.Contains("WebView") == true)
                 e.Handled = true;
-        };
+        });
 
         // Blocks until the desktop lifetime shuts down. The dispatcher handler above is already in
         // place for startup.

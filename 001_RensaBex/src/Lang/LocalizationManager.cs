@@ -59,8 +59,8 @@ public partial class LocalizationManager : INotifyPropertyChanged
     {
         get
         {
-            // Falls back from the current language to English, then to the key itself. A key
-            // missing from both tables shows as its own name.
+            // Falls back from the current language to English, then to Strings/StringsEn through L
+            // (under the view's alias), then to the key itself.
             if (_translations.TryGetValue(CurrentLanguage, out var dict) && dict.TryGetValue(key, out var value))
             {
                 return value;
@@ -69,7 +69,7 @@ public partial class LocalizationManager : INotifyPropertyChanged
             {
                 return enValue;
             }
-            return key;
+            return L.Get(Lm.Aliases.GetValueOrDefault(key, key));
         }
     }
 

@@ -19,7 +19,9 @@ public class LicenseState
 
 public class LicenseService
 {
-    private const string ApiBase = "https://license.vendor.example/api";
+    /// <summary>The licence server base; the RENSABEX_LICENSE_API setting points it elsewhere.</summary>
+    private static readonly string ApiBase =
+        Environment.GetEnvironmentVariable("RENSABEX_LICENSE_API") ?? "https://license.vendor.example/api";
     private const string AppVersion = "1.0.0";
     private const int GraceDays = 7;
 

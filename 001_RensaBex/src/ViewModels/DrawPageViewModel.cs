@@ -162,13 +162,6 @@ public partial class DrawPageViewModel : ViewModelBase
     }
 }
 
-public class GroupItem
-{
-    public string           Key          { get; set; } = "";
-    public int              AthleteCount { get; set; }
-    public List<Athlete>    Athletes     { get; set; } = new();
-    public override string  ToString()   => $"{Key}  ({AthleteCount})";
-}
 public class MatchRow
 {
     public string MatchNo   { get; set; } = "";

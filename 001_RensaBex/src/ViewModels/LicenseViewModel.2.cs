@@ -11,34 +11,26 @@ using Microsoft.EntityFrameworkCore;
 
 namespace RensaBex.ViewModels;
 
-public partial class LicenseViewModel : ObservableObject
+public partial class LicenseViewModel
 {
-    private const string ApiBaseUrl = "https://license.example/api/v1/license";
+    /// <summary>The licence API base; the RENSABEX_LICENSE_API_V1 setting points it elsewhere.</summary>
+    private static readonly string ApiBaseUrl =
+        Environment.GetEnvironmentVariable("RENSABEX_LICENSE_API_V1") ?? "https://license.example/api/v1/license";
     /// <summary>
     /// One HttpClient is shared by all requests. A request running past 15 seconds throws, and the
     /// catch blocks show that error in StatusMessage.
     /// </summary>
     private static readonly HttpClient _client = new HttpClient { Timeout = TimeSpan.FromSeconds(15) };
 
-    [ObservableProperty] private bool _isActivateTab = true;
-    [ObservableProperty] private bool _isDemoTab = false;
-
-    [ObservableProperty] private string _licenseKey = "XXXX-XXXX-XXXX-XXXX";
-    [ObservableProperty] private bool _isBusy = false;
-
-    [ObservableProperty] private string _demoFirstName = "";
-    [ObservableProperty] private string _demoLastName = "";
-    [ObservableProperty] private string _demoEmail = "";
-    [ObservableProperty] private string _demoPhone = "";
-    [ObservableProperty] private string _demoClub = "";
-
-    [ObservableProperty] private string _statusMessage = "";
-    [ObservableProperty] private bool _isError = false;
+    // The tab, key, demo and status fields are declared once, in LicenseViewModel.cs. These two
+    // commands post to ApiBaseUrl and keep their own names beside the view's Activate/StartDemo.
+    private AsyncRelayCommand? _activateAsyncCommand, _startDemoAsyncCommand;
+    public IAsyncRelayCommand ActivateAsyncCommand => _activateAsyncCommand ??= new(ActivateAsync, CanActivate);
+    public IAsyncRelayCommand StartDemoAsyncCommand => _startDemoAsyncCommand ??= new(StartDemoAsync, CanActivateDemo);
 
     /// <summary>
     /// Enabled only on the activate tab while no request is running.
     /// </summary>
-    [RelayCommand(CanExecute = nameof(CanActivate))]
     private async Task ActivateAsync()
     {
         var lm = LocalizationManager.Instance;
@@ -122,7 +114,6 @@ public partial class LicenseViewModel : ObservableObject
         }
     }
 
-    [RelayCommand(CanExecute = nameof(CanActivateDemo))]
     private async Task StartDemoAsync()
     {
         var lm = LocalizationManager.Instance;

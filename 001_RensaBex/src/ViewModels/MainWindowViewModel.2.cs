@@ -17,39 +17,10 @@ using CommunityToolkit.Mvvm.Messaging;
 
 namespace RensaBex.ViewModels;
 
-/// <summary>
-/// Row in the group list. ExistsInDb false marks the placeholder added when the database has no
-/// groups.
-/// </summary>
-public class GroupItem
+public partial class MainWindowViewModel
 {
-    public int Id { get; set; }
-    public string GroupName { get; set; } = string.Empty;
-    public string Category { get; set; } = string.Empty;
-    public bool ExistsInDb { get; set; } = false;
-}
-
-public partial class MainWindowViewModel : ObservableObject
-{
-    [ObservableProperty]
-    private ObservableCollection<string> _courts = new();
-
-    [ObservableProperty]
-    private string _selectedCourt = "Court 1";
-
-    [ObservableProperty]
-    private ObservableCollection<GroupItem> _groups = new();
-
-    [ObservableProperty]
-    private GroupItem? _selectedGroup;
-
-    // --- Sidebar Menu States ---
-    [ObservableProperty] private bool _isHomeActive = true;
-    [ObservableProperty] private bool _isAthletesActive = false;
-    [ObservableProperty] private bool _isDrawActive = false;
-    [ObservableProperty] private bool _isTournamentActive = false;
-    [ObservableProperty] private bool _isSettingsActive = false;
-    [ObservableProperty] private bool _isAccredActive = false;
+    // Courts, SelectedCourt, Groups, SelectedGroup and the Is*Active states are declared once,
+    // in MainWindowViewModel.cs.
 
     public MainWindowViewModel()
     {
@@ -216,54 +187,5 @@ public partial class MainWindowViewModel : ObservableObject
     {
         // Created on first request and then reused.
         return _openPoolAppCommand ??= new OpenPoolAppCommand();
-    }
-
-    [RelayCommand]
-    private void HelpPortal()
-    {
-        // The address comes from the translation table, so each language can point elsewhere. Text
-        // that is not an absolute URI opens nothing, and neither does any platform other than
-        // Windows or macOS.
-        var url = LocalizationManager.Instance["NavHelpPortal"];
-        if (Uri.TryCreate(url, UriKind.Absolute, out var uri))
-        {
-            if (OperatingSystem.IsWindows())
-            {
-                Process.Start(new ProcessStartInfo { FileName = uri.AbsoluteUri, UseShellExecute = true });
-            }
-            else if (OperatingSystem.IsMacOS())
-            {
-                Process.Start("open", uri.AbsoluteUri);
-            }
-        }
-    }
-    
-    [RelayCommand]
-    private void OpenOutputFolder()
-    {
-        // The output folder sits next to the executable and is created if missing.
-        var outputDir = Path.Combine(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar), "Output");
-        Directory.CreateDirectory(outputDir);
-        AppendMessageToSystemByMenu("LogOpeningFolder");
-        // Same escaping as EscapeForAppleScript: backslashes first, then quotes.
-        var scriptDir = outputDir.Replace("\\", "\\\\").Replace("\"", "\\\"");
-        var osascriptCode = $@"tell application ""Finder""
-            reveal (POSIX file ""{scriptDir}"" as alias)
-            activate
-        end tell";
-        if (OperatingSystem.IsMacOS())
-        {
-            Process.Start(new ProcessStartInfo
-            {
-                FileName = "osascript",
-                ArgumentList = { "-e", osascriptCode },
-                CreateNoWindow = true,
-                UseShellExecute = false
-            });            
-        }
-        else if (OperatingSystem.IsWindows())
-        {
-            Process.Start("explorer", outputDir);
-        }
     }
 }

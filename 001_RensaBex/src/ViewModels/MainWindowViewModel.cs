@@ -150,9 +150,11 @@ public partial class MainWindowViewModel : ViewModelBase
     [ObservableProperty] private string _latestVersion = "";
     [ObservableProperty] private string _updateDownloadUrl = "";
     private const string CurrentVersion = "1.0.1";
-    private const string VersionCheckUrl = "https://license.updates.example/api/version";
+    /// <summary>The version route; the RENSABEX_VERSION_URL setting points it elsewhere.</summary>
+    private static readonly string VersionCheckUrl =
+        Environment.GetEnvironmentVariable("RENSABEX_VERSION_URL") ?? "https://license.updates.example/api/version";
 
-    public MainWindowViewModel(License.LicenseService licSvc)
+    public MainWindowViewModel(License.LicenseService licSvc) : this()
     {
         _licSvc = licSvc;
         // ThemeChanged may be raised off the UI thread, so the property update is posted.
@@ -923,4 +925,12 @@ public class GroupItem
     public string Key { get; set; } = "";
     public int AthleteCount { get; set; }
     public List<Models.Athlete> Athletes { get; set; } = new();
+    public override string  ToString()   => $"{Key}  ({AthleteCount})";
+
+    // Row in the database group list. ExistsInDb false marks the placeholder added when the
+    // database has no groups.
+    public int Id { get; set; }
+    public string GroupName { get; set; } = string.Empty;
+    public string Category { get; set; } = string.Empty;
+    public bool ExistsInDb { get; set; } = false;
 }

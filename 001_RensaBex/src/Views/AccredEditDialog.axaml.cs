@@ -10,6 +10,9 @@ public partial class AccredEditDialog : Window
 {
     private readonly AccredPerson _person;
 
+    /// <summary>For the XAML loader; edits a new, empty person.</summary>
+    public AccredEditDialog() : this(new AccredPerson()) { }
+
     /// <summary>
     /// The person is edited in place, and only Save writes to it, so Cancel leaves it unchanged.
     /// </summary>

@@ -14,8 +14,10 @@ public class AppConfig
 {
     /// <summary>
     /// Built on first use; the constructor loads the settings file and creates the folders.
+    /// Lazy, so the static path fields below are set before the constructor reads them.
     /// </summary>
-    public static readonly AppConfig Instance = new();
+    public static AppConfig Instance => _instance.Value;
+    private static readonly Lazy<AppConfig> _instance = new(() => new AppConfig());
 
     private readonly Dictionary<string, string> _props = new();
 

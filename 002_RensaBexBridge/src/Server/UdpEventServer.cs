@@ -48,6 +48,10 @@ public class UdpEventServer
         }
     }
 
+    // GetString sayı değerinde hata atar; sayı ise ham metni al
+    private static string Str(JsonElement e) =>
+        e.ValueKind == JsonValueKind.String ? e.GetString() ?? "" : e.GetRawText();
+
     private void ParsePacket(string raw)
     {
         try
@@ -65,7 +69,7 @@ public class UdpEventServer
 
             string matchNum = "";
             if (root.TryGetProperty("matchNumber", out var mn))
-                matchNum = mn.GetString() ?? mn.GetRawText();
+                matchNum = Str(mn);
             else if (root.TryGetProperty("internalId", out var ii))
                 matchNum = ii.GetString() ?? "";
 
@@ -76,9 +80,9 @@ public class UdpEventServer
             else if (root.TryGetProperty("red", out var rr2)) red = rr2.GetInt32();
 
             string time = "";
-            if (root.TryGetProperty("time", out var tm)) time = tm.GetString() ?? tm.GetRawText();
-            else if (root.TryGetProperty("roundTime", out var rt)) time = rt.GetString() ?? rt.GetRawText();
-            else if (root.TryGetProperty("matchTime", out var mt)) time = mt.GetString() ?? mt.GetRawText();
+            if (root.TryGetProperty("time", out var tm)) time = Str(tm);
+            else if (root.TryGetProperty("roundTime", out var rt)) time = Str(rt);
+            else if (root.TryGetProperty("matchTime", out var mt)) time = Str(mt);
 
             string type = "";
             if (root.TryGetProperty("type", out var tp)) type = tp.GetString() ?? "";

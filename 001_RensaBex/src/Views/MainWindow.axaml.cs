@@ -1,0 +1,11 @@
+using Avalonia.Controls;
+
+namespace RensaBex.Views;
+
+public partial class MainWindow : Window
+{
+    public MainWindow()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,7 @@
+using CommunityToolkit.Mvvm.ComponentModel;
+
+namespace RensaBex.Bridge.ViewModels;
+
+public class ViewModelBase : ObservableObject
+{
+}

@@ -1,0 +1,11 @@
+using Avalonia.Controls;
+
+namespace RensaBex.Bridge.Views;
+
+public partial class MainWindow : Window
+{
+    public MainWindow()
+    {
+        InitializeComponent();
+    }
+}

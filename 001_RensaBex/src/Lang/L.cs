@@ -14,8 +14,13 @@ public static class L
         Lm.I.RefreshTexts();
     }
 
-    public static string Get(string key) =>
-        (Current == "en" ? typeof(StringsEn) : typeof(Strings)).GetField(key)?.GetRawConstantValue() as string ?? key;
+    public static string Get(string key) => TryGet(key, out var text) ? text : key;
+
+    public static bool TryGet(string key, out string text)
+    {
+        text = (Current == "en" ? typeof(StringsEn) : typeof(Strings)).GetField(key)?.GetRawConstantValue() as string ?? "";
+        return text.Length > 0;
+    }
 }
 
 /// <summary>

@@ -59,8 +59,9 @@ public partial class LocalizationManager : INotifyPropertyChanged
     {
         get
         {
-            // Falls back from the current language to English, then to Strings/StringsEn through L
-            // (under the view's alias), then to the key itself.
+            // A text of Strings/StringsEn (through L, under the view's alias) comes first; then the
+            // current language, then English, then the key itself.
+            if (L.TryGet(Lm.Aliases.GetValueOrDefault(key, key), out var text)) return text;
             if (_translations.TryGetValue(CurrentLanguage, out var dict) && dict.TryGetValue(key, out var value))
             {
                 return value;
@@ -69,7 +70,7 @@ public partial class LocalizationManager : INotifyPropertyChanged
             {
                 return enValue;
             }
-            return L.Get(Lm.Aliases.GetValueOrDefault(key, key));
+            return key;
         }
     }
 

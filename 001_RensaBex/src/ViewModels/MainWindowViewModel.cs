@@ -681,15 +681,22 @@ public partial class MainWindowViewModel : ViewModelBase
     private void OpenOutputFolder()
     {
         Directory.CreateDirectory(_outputDir);
-        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo
-            { FileName = _outputDir, UseShellExecute = true });
+        OpenPath(_outputDir);
     }
 
-    private static void OpenPath(string path)
+    /// <summary>
+    /// Opens a file or folder with the desktop's default program (xdg-open on Linux); a missing
+    /// opener is reported in the status line.
+    /// </summary>
+    private void OpenPath(string path)
     {
-        if (File.Exists(path))
+        if (!File.Exists(path) && !Directory.Exists(path)) return;
+        try
+        {
             System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo
                 { FileName = path, UseShellExecute = true });
+        }
+        catch (Exception ex) { StatusText = "Açılamadı: " + ex.Message[..Math.Min(80, ex.Message.Length)]; }
     }
 
     // ---- Güncelleme ----------------------------------------------
@@ -740,14 +747,22 @@ public partial class MainWindowViewModel : ViewModelBase
     {
     }
 
+    // App writes the startup crash report here.
+    private static string CrashReportPath => Path.Combine(
+        Environment.GetFolderPath(Environment.SpecialFolder.Desktop), "RensaBex_Crash_Report.txt");
+
     [RelayCommand]
     private void ShowCrashReports()
     {
+        var dir = Path.GetDirectoryName(CrashReportPath)!;
+        if (Directory.Exists(dir)) OpenPath(dir);
     }
 
     [RelayCommand]
     private void ShowLastCrashReport()
     {
+        if (File.Exists(CrashReportPath)) OpenPath(CrashReportPath);
+        else StatusText = "Çökme raporu yok.";
     }
 
     [RelayCommand]

@@ -1,4 +1,3 @@
-using System.Net;
 using System.Text;
 using RensaBex.Lang;
 using RensaBex.Models;
@@ -45,7 +44,7 @@ public static class TournamentExportService
     public static string BuildPrintSlipHtml(TNode node, int court, string groupKey)
     {
         bool en = L.Current == "en";
-        string H(string? s) => WebUtility.HtmlEncode(s ?? "");
+        string H(string? s) => (s ?? "").Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").Replace("\"", "&quot;");
         string title = en ? "Referee Slip" : "Hakem Pusulası", kort = en ? "Court" : "Kort",
                score = en ? "Score" : "Skor";
         string Corner(string color, string label, string? ad, string? kulup) =>

@@ -62,6 +62,10 @@ public partial class TournamentOpenViewModel : ViewModelBase
             this.Selected?.Invoke(result[0].Path.LocalPath);
     }
 
+    /// <summary>New closes the dialog and starts the new-tournament flow (the dialog does it).</summary>
+    [RelayCommand]
+    private void New() => this.NewRequested?.Invoke();
+
     [RelayCommand]
     private void Cancel()
     {
@@ -70,4 +74,5 @@ public partial class TournamentOpenViewModel : ViewModelBase
 
     public event Action<string>? Selected;
     public event Action? Cancelled;
+    public event Action? NewRequested;
 }

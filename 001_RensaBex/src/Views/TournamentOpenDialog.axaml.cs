@@ -16,6 +16,8 @@ public partial class TournamentOpenDialog : Window
         // callers can tell.
         vm.Selected  += path => Close(path);
         vm.Cancelled += () => Close(null);
+        // New: closes with null and runs the owner's New tournament command.
+        vm.NewRequested += () => { var main = Owner?.DataContext as MainWindowViewModel; Close(null); main?.NewTournamentCommand.Execute(null); };
         DataContext = vm;
     }
 }

@@ -37,26 +37,31 @@ public partial class AccredRow : ObservableObject
     [ObservableProperty] private bool _isChecked;
 
     public AccredRow(AccredPerson person) => Person = person;
+
+    /// <summary>The table's Tip and Kat/kg columns.</summary>
+    public string TipAdi => AccredPerson.TipAdi(Person.Tip);
+    public string KatKg  => string.IsNullOrEmpty(Person.Siklet) ? Person.Kategori : $"{Person.Kategori} / {Person.Siklet} kg";
 }
 
-/// <summary>A custom card layout from the card designer; sizes in cm, font sizes in px.</summary>
+/// <summary>A custom card layout from the card designer; sizes in cm, font sizes in px. The defaults are
+/// the designer's (CardDesignerViewModel.Sifirla), which the standard card uses too.</summary>
 public class CardDesign
 {
     public double Genislik         { get; set; } = 11.0;
     public double Yukseklik        { get; set; } = 15.0;
     public string BgSecim          { get; set; } = "bg_purple";
     public bool   HeaderGoster     { get; set; } = true;
-    public string HeaderBgRenk     { get; set; } = "";
-    public string HeaderCizgiRenk  { get; set; } = "";
+    public string HeaderBgRenk     { get; set; } = "#ffffff";
+    public string HeaderCizgiRenk  { get; set; } = "#cc0000";
     public bool   TurnuvaAdiGoster { get; set; } = true;
     public bool   TarihGoster      { get; set; } = true;
     public bool   FotoGoster       { get; set; } = true;
     public double FotoGenislik     { get; set; } = 3.0;
     public double FotoYukseklik    { get; set; } = 3.8;
-    public string FotoBorderRenk   { get; set; } = "";
+    public string FotoBorderRenk   { get; set; } = "#cc0000";
     public bool   IsimGoster       { get; set; } = true;
     public int    IsimFontBoyut    { get; set; } = 15;
-    public string IsimRenk         { get; set; } = "";
+    public string IsimRenk         { get; set; } = "#111111";
     public bool   KulupGoster      { get; set; } = true;
     public int    KulupFontBoyut   { get; set; } = 10;
     public bool   BilgiGoster      { get; set; } = true;
@@ -64,7 +69,7 @@ public class CardDesign
     public bool   QrGoster         { get; set; } = true;
     public bool   FooterGoster     { get; set; } = true;
     public bool   FooterLogoGoster { get; set; } = true;
-    public string FooterBgRenk     { get; set; } = "";
-    public string AyracRenk        { get; set; } = "";
-    public string IcerikBgRenk     { get; set; } = "";
+    public string FooterBgRenk     { get; set; } = "rgba(0,0,0,0.60)";
+    public string AyracRenk        { get; set; } = "#cc0000";
+    public string IcerikBgRenk     { get; set; } = "rgba(255,255,255,0.88)";
 }

@@ -135,7 +135,10 @@ namespace RensaBex.ViewModels
                 // The filter compares the display name from TipAdi with the TipList entries, so
                 // those strings must match exactly or a type filter shows no rows.
                 if (!string.IsNullOrEmpty(tip)   && AccredPerson.TipAdi(p.Tip) != tip) continue;
-                Rows.Add(new AccredRow(p));
+                var row = new AccredRow(p);
+                // A box ticked in the table changes the "Seçili" count too.
+                row.PropertyChanged += (_, _) => UpdateStatus();
+                Rows.Add(row);
             }
             UpdateStatus();
         }

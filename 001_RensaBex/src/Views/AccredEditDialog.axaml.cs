@@ -39,6 +39,10 @@ public partial class AccredEditDialog : Window
         BtnFoto.Click += OnBrowseFoto;
     }
 
+    /// <summary>AccredPage.EditPersonRequested: edits the person in a modal dialog over owner.</summary>
+    public static Task EditPersonAsync(Window owner, AccredPerson p) =>
+        new AccredEditDialog(p).ShowDialog<bool>(owner);
+
     private async void OnBrowseFoto(object? sender, RoutedEventArgs e)
     {
         var topLevel = TopLevel.GetTopLevel(this);

@@ -26,6 +26,7 @@ public partial class MainWindowViewModel : ViewModelBase
     public bool IsAccredActive       => ActiveNav == "accreditation";
     public bool IsAboutActive        => ActiveNav == "about";
     public bool IsHelpPortalActive   => ActiveNav == "helpportal";
+    public bool IsDrawPageActive     => ActiveNav == "drawpage";
     /// <summary>
     /// Pages that share one placeholder view.
     /// </summary>
@@ -85,6 +86,10 @@ public partial class MainWindowViewModel : ViewModelBase
     public RandomWeighInViewModel WeighInPage =>
         _weighInPage ??= new RandomWeighInViewModel();
 
+    // Single-group draw page (lazy)
+    private DrawPageViewModel? _drawPage;
+    public DrawPageViewModel DrawPage => _drawPage ??= new DrawPageViewModel { DemoMode = IsDemo };
+
     // Accreditation page (lazy)
     private AccreditationViewModel? _accredPage;
     public AccreditationViewModel AccredPage =>
@@ -94,7 +99,7 @@ public partial class MainWindowViewModel : ViewModelBase
     [NotifyPropertyChangedFor(nameof(IsHomeActive), nameof(IsAthletesActive),
         nameof(IsDrawActive), nameof(IsTournamentActive), nameof(IsSettingsActive),
         nameof(IsWeighInActive), nameof(IsAccredActive), nameof(IsAboutActive),
-        nameof(IsHelpPortalActive), nameof(IsPlaceholderActive))]
+        nameof(IsHelpPortalActive), nameof(IsPlaceholderActive), nameof(IsDrawPageActive))]
     private string _activeNav = "home";
     [ObservableProperty] private string _fileLabel   = "";
     [ObservableProperty] private string _statusText  = "";
@@ -369,9 +374,9 @@ public partial class MainWindowViewModel : ViewModelBase
             try
             {
                 Directory.CreateDirectory(_outputDir);
+                TournamentExportService.ExportMatchOrderCsv(_tournamentState);
                 HtmlBracketService.SaveAndOpenAll(
                     _tournamentState, DemoMode, _outputDir, TournamentName, TournamentDate, LogoPath, openBrowser: true);
-                TournamentExportService.ExportMatchOrderCsv(_tournamentState);
             }
             catch { /* file save failure must not block bracket view */ }
         }

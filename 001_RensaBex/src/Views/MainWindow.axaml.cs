@@ -26,6 +26,20 @@ public partial class MainWindow : Window
             if (path != null) await vm.LoadFileAsync(path);
         };
         vm.EditAthleteRequested = a => new AthleteEditDialog(a).ShowDialog(this);
+        vm.OpenTournamentRequested += () => new TournamentOpenDialog().ShowDialog<string?>(this);
+        vm.NewTournamentRequested += () => NewTournamentDialog.ShowAsync(this);
+        vm.DrawSetupRequested += () => DrawSetupDialog.ShowAsync(this, vm.CourtCount, vm.TournamentName, vm.TournamentDate);
+        vm.BracketReady += grp =>
+        {
+            BracketCanvas.Draw(DrawBracketCanvas, grp, vm.OnMatchCardClicked);
+            BracketCanvas.Draw(TournamentBracketCanvas, grp, vm.OnMatchCardClicked);
+        };
+        vm.MatchClicked += m => _ = MatchManageDialog.ManageAsync(this, m.group, m.node,
+            vm.ApplyWinner, vm.ResetMatch, vm.GetPrintSlipHtml);
+        vm.ChampionDeclared += text => MatchManageDialog.ShowMessage(this, text);
+        vm.AccredPage.EditPersonRequested   = p => AccredEditDialog.EditPersonAsync(this, p);
+        vm.AccredPage.BrowseFileRequested   = f => AccreditationView.BrowseImageAsync(this, f);
+        vm.AccredPage.OpenDesignerRequested = d => CardDesignerWindow.ShowAsync(this, d);
 
         vm.PropertyChanged += (_, e) =>
         {

@@ -10,16 +10,6 @@ namespace RensaBex.Tests;
 
 public class LicenseTests
 {
-    private static async Task<bool> Until(Func<bool> cond)
-    {
-        for (int i = 0; i < 200 && !cond(); i++)
-        {
-            await Task.Delay(25);
-            Dispatcher.UIThread.RunJobs();
-        }
-        return cond();
-    }
-
     [AvaloniaFact]
     public async Task Licence_window_shows_the_servers_refusal_and_lets_no_one_in()
     {
@@ -32,7 +22,7 @@ public class LicenseTests
 
         TestSetup.Find<TextBox>(win, "LicenseKeyBox").Text = "ABCD-EFGH-IJKL-MNOP";
         TestSetup.Find<Button>(win, "ActivateButton").Command!.Execute(null);
-        Assert.True(await Until(() => !vm.IsBusy && vm.StatusMessage != ""));
+        Assert.True(await TestSetup.Until(() => !vm.IsBusy && vm.StatusMessage != ""));
 
         Assert.True(vm.IsError);
         var error = TestSetup.Find<TextBlock>(win, "ErrorText");

@@ -25,15 +25,6 @@ public class TournamentDbTests
     }
 
     /// <summary>Pumps the UI thread until ok() holds (the saves run on unawaited tasks).</summary>
-    private static void Until(Func<bool> ok)
-    {
-        for (var end = DateTime.UtcNow.AddSeconds(15); !ok(); Thread.Sleep(50))
-        {
-            Assert.True(DateTime.UtcNow < end, "timed out");
-            Dispatcher.UIThread.RunJobs();
-        }
-    }
-
     private static T Db<T>(Func<Models.Db.RensaBexDbContext, T> q)
     {
         using var db = DatabaseService.CreateContext();
@@ -58,10 +49,10 @@ public class TournamentDbTests
         await vm.LoadFileAsync(csv);
         await vm.GenerateDrawCommand.ExecuteAsync(null);
         vm.StopResultsPolling();
-        Until(() => Db(db => db.Matches.Count()) == 4);
+        Assert.True(await TestSetup.Until(() => Db(db => db.Matches.Count()) == 4));
         var no = Db(db => db.Matches.Where(m => m.Category.Name == group).OrderBy(m => m.MatchNo).First().MatchNo);
         vm.ApplyWinner(no, true);
-        Until(() => DbMatch(no).WinnerId is not null);
+        Assert.True(await TestSetup.Until(() => DbMatch(no).WinnerId is not null));
         return (vm, made!.DbPath);
     }
 
@@ -73,7 +64,7 @@ public class TournamentDbTests
         var again = new MainWindowViewModel(new LicenseService());
         again.OpenTournamentRequested += () => Task.FromResult<string?>(path);
         await again.OpenTournamentCommand.ExecuteAsync(null);
-        Until(() => again.HasResult);
+        Assert.True(await TestSetup.Until(() => again.HasResult));
         Assert.Equal(vm.Athletes.Select(a => (a.AdSoyad, a.Kulup, a.Kategori, a.Siklet, a.Cinsiyet, a.ServerId)),
             again.Athletes.Select(a => (a.AdSoyad, a.Kulup, a.Kategori, a.Siklet, a.Cinsiyet, a.ServerId)));
         var g = again.CurrentGroup!;
@@ -91,7 +82,7 @@ public class TournamentDbTests
         var no = Db(db => db.Matches.Single(m => m.Category.Name == Small).MatchNo);
         Assert.Equal(2, Db(db => db.Results.Count(r => r.Category.Name == Small)));
         vm.ResetMatch(no);
-        Until(() => DbMatch(no).WinnerId is null && Db(db => db.Results.Count()) == 0);
+        Assert.True(await TestSetup.Until(() => DbMatch(no).WinnerId is null && Db(db => db.Results.Count()) == 0));
         var snap = MatchService.DeserializeGroup(Db(db => db.Categories.Single(c => c.Name == Small).BracketSnapshot!))!;
         Assert.False(snap.Get(no)!.IsPlayed);
         Assert.Equal("", snap.First);

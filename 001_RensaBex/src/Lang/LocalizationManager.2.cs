@@ -33,7 +33,8 @@ public partial class LocalizationManager
     internal void RefreshTexts()
     {
         OnPropertyChanged(string.Empty);
-        OnPropertyChanged("Item[]");
+        // Avalonia's indexer bindings ({Binding [Key]}) listen for the indexer's own name, "Item".
+        OnPropertyChanged("Item");
         WeakReferenceMessenger.Default.Send(new LanguageChangedMessage());
     }
 

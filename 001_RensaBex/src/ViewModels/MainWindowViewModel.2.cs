@@ -135,6 +135,9 @@ public partial class MainWindowViewModel
                 Courts.Add("Court 1");
             }
 
+            // The groups of a loaded roster (RebuildGroups sets HasGroups) stay; a language switch
+            // must not wipe them.
+            if (HasGroups) return;
             Groups.Clear();
             foreach (var item in grpItems)
             {

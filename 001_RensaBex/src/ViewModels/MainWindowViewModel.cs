@@ -156,7 +156,7 @@ public partial class MainWindowViewModel : ViewModelBase
     [ObservableProperty] private string _updateDownloadUrl = "";
     private const string CurrentVersion = "1.0.1";
     /// <summary>The version route; the RENSABEX_VERSION_URL setting points it elsewhere.</summary>
-    private static readonly string VersionCheckUrl =
+    private static string VersionCheckUrl =>
         Environment.GetEnvironmentVariable("RENSABEX_VERSION_URL") ?? "https://license.updates.example/api/version";
 
     public MainWindowViewModel(License.LicenseService licSvc) : this()

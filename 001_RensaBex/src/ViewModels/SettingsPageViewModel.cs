@@ -59,6 +59,8 @@ public partial class SettingsPageViewModel : ViewModelBase
         var idx = param == "1" ? 1 : 0;
         Lang.L.SetLanguage(idx == 1 ? "en" : "tr");
         SelectedLangIndex = idx;
+        // The licence texts are made here, not bound through Lm.I, so they are made again.
+        RefreshLicenseInfo();
     }
 
     [RelayCommand]
@@ -145,13 +147,14 @@ public partial class SettingsPageViewModel : ViewModelBase
             StatusMessage = Lang.L.Get("LicenseRevoked");
         }
         finally { IsBusy = false; }
-        await Task.CompletedTask;
+        // With the store cleared, the service's state goes back to no licence (no server call).
+        await _licSvc.LoadAndVerifyAsync();
         // Runs after the finally block, so the license fields refresh only once IsBusy is back to
         // false and only if Clear did not throw.
         RefreshLicenseInfo();
     }
 
-    private void RefreshLicenseInfo()
+    internal void RefreshLicenseInfo()
     {
         var s = _licSvc.State;
         // Any mode other than Licensed or Demo falls through to the NoLicense text.

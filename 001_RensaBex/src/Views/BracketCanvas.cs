@@ -15,8 +15,8 @@ namespace RensaBex.Views;
 /// </summary>
 public static class BracketCanvas
 {
-    private static readonly IBrush Blue = Brush.Parse("#1E5BD8"), Red = Brush.Parse("#D32F2F"),
-        Win = Brush.Parse("#2E7D32"), Line = Brush.Parse("#8888AA");
+    private static readonly IBrush Blue = Brush.Parse("#4F8EF7"), Red = Brush.Parse("#EF4444"),
+        Win = Brush.Parse("#22C55E"), Line = Brush.Parse("#8888AA");
 
     public static void Draw(Canvas canvas, TGroup grp, Action<TNode> onClick)
     {

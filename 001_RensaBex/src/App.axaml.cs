@@ -35,6 +35,11 @@ public partial class App : Avalonia.Application
         ThemeChanged?.Invoke();
     }
 
+    public override void Initialize()
+    {
+        AvaloniaXamlLoader.Load(this);
+    }
+
     public override void OnFrameworkInitializationCompleted()
     {
         var services = new ServiceCollection();

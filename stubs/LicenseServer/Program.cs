@@ -1,5 +1,5 @@
 // Stand-in for RensaBex's licence servers and update server, which cannot be had here.
-// Every licence route refuses, always; the version route answers the version given at start.
+// Every licence route refuses, always; only GET /api/version answers, with the version given at start.
 //   dotnet run --project stubs/LicenseServer -- [port] [latest-version]
 // Point RensaBex at it with RENSABEX_LICENSE_API=http://127.0.0.1:PORT/api,
 // RENSABEX_LICENSE_API_V1=http://127.0.0.1:PORT/api/v1/license and
@@ -36,7 +36,7 @@ public static class StandInServer
                 HttpListenerContext ctx;
                 try { ctx = await listener.GetContextAsync(); } catch { return; }
                 var path = ctx.Request.Url!.AbsolutePath.TrimEnd('/');
-                var (status, body) = path.EndsWith("/version")
+                var (status, body) = path == "/api/version" && ctx.Request.HttpMethod == "GET"
                     ? latestVersion is null ? (404, "{}")
                         : (200, JsonSerializer.Serialize(new { latest = latestVersion, downloadUrl = "" }))
                     : (403, Refusal);

@@ -1,5 +1,6 @@
 using System.Reflection;
 using System.Text;
+using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using RensaBex.Bridge.Csv;
 using RensaBex.Bridge.Models;
@@ -61,7 +62,7 @@ public class DrawTests
         Assert.True(draws.Count > 10);
     }
 
-    [Fact]
+    [AvaloniaFact]
     public void Winners_move_up_to_the_champion_and_a_reset_takes_back_only_what_is_not_played_on()
     {
         var g = Draw(People(8), 3);
@@ -72,16 +73,21 @@ public class DrawTests
         Assert.Equal((fin.BlueAd, fin.RedAd), (g.First, g.Second));
         Assert.Equal(new[] { g.Get(1005)!.RedAd, g.Get(1006)!.RedAd }, g.Third);
 
+        // A result under a played match stays, and its dialog offers no reset.
+        bool ResetOffered(int no) => new Views.MatchManageDialog(g, g.Get(no)!).FindControl<Button>("BtnReset")!.IsEnabled;
+        Assert.False(ResetOffered(1005));
+        TournamentBuilder.ResetWinner(g, 1005);
+        Assert.Equal((true, fin.BlueAd), (g.Get(1005)!.IsPlayed, g.First));
+        Assert.True(ResetOffered(1007));
         TournamentBuilder.ResetWinner(g, 1007);
         Assert.Equal(("", "", 0), (g.First, g.Second, g.Third.Count));
         TournamentBuilder.ResetWinner(g, 1005);
         Assert.Null(fin.BlueAd);
         TournamentBuilder.SetWinner(g, 1007, true);        // one side unknown: no result
         Assert.False(fin.IsPlayed);
-        TournamentBuilder.ResetWinner(g, 1003);            // 1006 is played: it keeps its athletes
-        Assert.True(g.Get(1006)!.IsPlayed);
+        TournamentBuilder.ResetWinner(g, 1003);            // 1006 is played: nothing changes
+        Assert.Equal((true, "BLUE"), (g.Get(1003)!.IsPlayed, g.Get(1003)!.Winner));
         Assert.Equal(g.Get(1003)!.BlueAd, g.Get(1006)!.BlueAd);
-        Assert.False(g.Get(1003)!.IsPlayed);
     }
 
     // ---- Through the main window's view model ----------------------------

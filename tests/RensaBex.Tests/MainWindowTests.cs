@@ -54,7 +54,7 @@ public class MainWindowTests
     }
 
     [AvaloniaFact]
-    public async Task Delete_and_edit_update_counts_and_the_other_pages()
+    public async Task Delete_and_edit_update_counts_groups_and_the_other_pages()
     {
         var (win, vm) = await OpenWithRoster();
 
@@ -64,6 +64,7 @@ public class MainWindowTests
         Assert.Equal(4, vm.FilteredAthletes.Count);
         Assert.Equal(4, vm.AccredPage.Rows.Count);
         Assert.Contains("Toplam: 4 sporcu", vm.WeighInPage.StatusText);
+        Assert.Equal("Filiz Ay", Assert.Single(vm.Groups.Single(g => g.Key == "K | Yıldız | -42").Athletes).AdSoyad);
 
         // Edit goes through the athlete edit dialog the window opens.
         vm.SelectedAthlete = vm.FilteredAthletes.First(a => a.AdSoyad == "Can Er");
@@ -72,12 +73,16 @@ public class MainWindowTests
         var dialog = Assert.IsType<AthleteEditDialog>(Assert.Single(win.OwnedWindows));
         TestSetup.Find<TextBox>(dialog, "TxtAdSoyad").Text = "Can Eren";
         TestSetup.Find<TextBox>(dialog, "TxtKulup").Text = "Bursa SK";
+        TestSetup.Find<TextBox>(dialog, "TxtSiklet").Text = "-48";
         TestSetup.Find<Button>(dialog, "BtnSave").RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
         await edit;
 
         vm.SearchText = "bursa";
         Assert.Equal("Can Eren", Assert.Single(vm.FilteredAthletes).AdSoyad);
         Assert.Contains(vm.AccredPage.Rows, r => r.Person.AdSoyad == "Can Eren");
+        // The groups the draw reads follow the edit and the delete.
+        Assert.Equal(new[] { "E | Yıldız | -45  (2)", "E | Yıldız | -48  (1)", "K | Yıldız | -42  (1)" },
+            vm.Groups.Select(g => g.ToString()));
     }
 
     [Theory]

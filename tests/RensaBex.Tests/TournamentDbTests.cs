@@ -73,6 +73,13 @@ public class TournamentDbTests
         var next = g.Get(first.NextMatchNo)!;
         Assert.Contains(first.BlueAd, new[] { next.BlueAd, next.RedAd });
         Assert.Equal(first.BlueAd, DbMatch(first.MatchNo).Winner!.FullName);
+
+        // The reopened brackets take the Bridge's results too.
+        var other = g.Nodes.Single(n => n.Round == 0 && !n.IsVirtual && !n.IsPlayed);
+        var res = Path.Combine(Directory.CreateDirectory(TournamentExportService.BridgeDir).FullName, "results.json");
+        File.WriteAllText(res, $"{{\"matchNo\":\"{other.MatchNo}\",\"winner\":\"RED\"}}");
+        try { Assert.True(await TestSetup.Until(() => other.IsPlayed && other.Winner == "RED")); }
+        finally { again.StopResultsPolling(); File.Delete(res); }
     }
 
     [AvaloniaFact]

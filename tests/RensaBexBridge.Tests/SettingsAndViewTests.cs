@@ -66,4 +66,29 @@ public class SettingsAndViewTests
             BridgeService.Instance.Stop();
         }
     }
+
+    [AvaloniaFact]
+    public void Log_level_box_shows_only_that_level_and_All_shows_every_entry()
+    {
+        var vm = new LogViewModel();
+        var w = new Window { Content = new LogView { DataContext = vm } };
+        w.Show();
+        foreach (var m in new[] { "Servis başladı", "[ERROR] Port dolu", "REQ: GET /api/competitors", "[WARN] CSV yok" })
+            vm.Add(m);
+        var box = w.GetVisualDescendants().OfType<ComboBox>().Single();
+        var list = w.GetVisualDescendants().OfType<ListBox>().Single();
+        string[] Shown() => list.Items.Cast<LogEntry>().Select(e => e.Text).ToArray();
+
+        box.SelectedItem = "ERROR";
+        vm.Add("[ERROR] UDP hatası");
+        Assert.Equal(new[] { "[ERROR] Port dolu", "[ERROR] UDP hatası" }, Shown());
+        box.SelectedItem = "INFO";
+        Assert.Equal(new[] { "Servis başladı" }, Shown());
+        box.SelectedItem = "Tümü";
+        Assert.Equal(5, Shown().Length);
+        vm.ClearCommand.Execute(null);
+        box.SelectedItem = "REQ";
+        Assert.Empty(Shown());
+        w.Close();
+    }
 }

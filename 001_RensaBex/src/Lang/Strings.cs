@@ -79,6 +79,7 @@ public static class Strings
     public const string LicenseDemoDesc   = "30 günlük ücretsiz deneme. PDF'lerde DEMO damgası görünür.";
     public const string AppTaglineLicense = "Taekwondo Kura & Turnuva Yönetimi";
     public const string FooterCopyright   = "RensaBex © 2026 — Tüm hakları saklıdır.";
+    public const string FWarning          = "Aktif veritabanı klasörü:";
     // Demo registration
     public const string DemoRegTitle      = "Demo Kaydı";
     /// <summary>

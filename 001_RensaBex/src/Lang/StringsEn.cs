@@ -201,6 +201,7 @@ public static class StringsEn
     public const string LicenseDemoDesc     = "30-day free trial. PDF files will have a DEMO watermark.";
     public const string AppTaglineLicense   = "Taekwondo Draw & Tournament Management";
     public const string FooterCopyright     = "RensaBex © 2026 — All rights reserved.";
+    public const string FWarning            = "Active database folder:";
 
     // ── Lisans durum ─────────────────────────────────────────────────────────
     public const string LicenseUnlicensed   = "UNLICENSED";

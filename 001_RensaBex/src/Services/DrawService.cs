@@ -10,10 +10,11 @@ public static class DrawService
     /// The first-round pairings in bracket order (top of the left half first), filled with byes up to
     /// the bracket size (next power of two, at least 2). Byes sit in pairings spread over the bracket;
     /// athletes of one club are placed so that they meet as late as possible (aynı kulüp engeli).
+    /// A seed of 0 draws unseeded, differently each time.
     /// </summary>
     public static List<Match> MakeRandomDraw(List<Athlete> athletes, int seed)
     {
-        var rnd = new Random(seed);
+        var rnd = seed == 0 ? new Random() : new Random(seed);
         int n = athletes.Count;
         if (n == 0) return new List<Match>();
         int size = 2;
@@ -145,17 +146,17 @@ public static class TournamentBuilder
     }
 
     /// <summary>
-    /// Takes a result back. The winner it carried forward is removed from the next match only while
-    /// that match is not played; a played next match keeps its athletes and result.
+    /// Takes a result back and removes the winner it carried forward. A result whose next match is
+    /// already played stays as it is: that later match is taken back first.
     /// </summary>
     public static void ResetWinner(TGroup grp, int matchNo)
     {
         var nd = grp.Get(matchNo);
-        if (nd is null || nd.IsVirtual || !nd.IsPlayed) return;
+        var next = nd is { NextMatchNo: > 0 } ? grp.Get(nd.NextMatchNo) : null;
+        if (nd is null || nd.IsVirtual || !nd.IsPlayed || next is { IsPlayed: true }) return;
         nd.IsPlayed = false;
         nd.Winner   = "";
-        var next = nd.NextMatchNo > 0 ? grp.Get(nd.NextMatchNo) : null;
-        if (next is { IsPlayed: false })
+        if (next is not null)
         {
             if (FeedsBlue(grp, nd)) { next.BlueAd = null; next.BlueKulup = null; }
             else                    { next.RedAd  = null; next.RedKulup  = null; }

@@ -43,24 +43,16 @@ public partial class MainWindowViewModel : ViewModelBase
     {
         if (SelectedAthlete is null || EditAthleteRequested is null) return;
         await EditAthleteRequested(SelectedAthlete);
-        ApplyAthleteFilter();
-        SporcuCount = _rawAthletes.Count;
-        AccredPage.LoadAthletes(_rawAthletes);
-        WeighInPage.LoadAthletes(_rawAthletes);
+        RebuildGroups();
     }
 
     [RelayCommand]
     private void DeleteAthlete()
     {
         if (SelectedAthlete is null) return;
-        // Removed from both lists; the filter view is then rebuilt from Athletes.
+        // Removed from the roster; the lists, groups and counts are then rebuilt from it.
         _rawAthletes.Remove(SelectedAthlete);
-        Athletes.Remove(SelectedAthlete);
-        ApplyAthleteFilter();
-        SporcuCount = _rawAthletes.Count;
-        SikletCount = _rawAthletes.Select(a => a.Siklet).Distinct().Count();
-        AccredPage.LoadAthletes(_rawAthletes);
-        WeighInPage.LoadAthletes(_rawAthletes);
+        RebuildGroups();
     }
 
     public string GroupLabel => SelectedGroup?.Key ?? "—";
@@ -915,6 +907,7 @@ public partial class MainWindowViewModel : ViewModelBase
             });
         }
         BracketReady?.Invoke(firstGrp);
+        StartResultsPolling();
 
         // Selecting the list item triggers OnSelectedGroupChanged, which redraws only on the
         // tournament page.

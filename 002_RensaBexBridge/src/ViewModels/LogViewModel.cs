@@ -14,6 +14,7 @@ public class LogEntry
 {
     public string Text  { get; set; } = "";
     public string Color { get; set; } = "#94a3b8";
+    public string Level { get; set; } = "INFO";
 }
 
 public partial class LogViewModel : ViewModelBase
@@ -23,16 +24,29 @@ public partial class LogViewModel : ViewModelBase
     [ObservableProperty] private string _levelFilter = "Tümü";
     public string[] Levels { get; } = { "Tümü", "INFO", "WARN", "ERROR", "REQ" };
 
-    public void Add(string msg)
+    /// <summary>Every entry, up to the cap; Entries shows those of the chosen level.</summary>
+    private readonly List<LogEntry> _all = new();
+
+    private bool Shows(LogEntry e) => LevelFilter == "Tümü" || e.Level == LevelFilter;
+
+    partial void OnLevelFilterChanged(string value)
     {
-        if (Entries.Count > 5000) Entries.RemoveAt(0);
-        var color = msg.Contains("[ERROR]") ? "#f87171" :
-                    msg.Contains("[WARN]")  ? "#fbbf24" :
-                    msg.Contains("REQ:")    ? "#60a5fa" : "#94a3b8";
-        Entries.Add(new LogEntry { Text = msg, Color = color });
+        Entries.Clear();
+        foreach (var e in _all.Where(Shows)) Entries.Add(e);
     }
 
-    [RelayCommand] private void Clear() => Entries.Clear();
+    public void Add(string msg)
+    {
+        if (_all.Count > 5000) { Entries.Remove(_all[0]); _all.RemoveAt(0); }
+        var (level, color) = msg.Contains("[ERROR]") ? ("ERROR", "#f87171") :
+                             msg.Contains("[WARN]")  ? ("WARN", "#fbbf24") :
+                             msg.Contains("REQ:")    ? ("REQ", "#60a5fa") : ("INFO", "#94a3b8");
+        var entry = new LogEntry { Text = msg, Color = color, Level = level };
+        _all.Add(entry);
+        if (Shows(entry)) Entries.Add(entry);
+    }
+
+    [RelayCommand] private void Clear() { Entries.Clear(); _all.Clear(); }
 
     [RelayCommand] private async System.Threading.Tasks.Task Save()
     {

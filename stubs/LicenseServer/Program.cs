@@ -41,10 +41,16 @@ public static class StandInServer
                         : (200, JsonSerializer.Serialize(new { latest = latestVersion, downloadUrl = "" }))
                     : (403, Refusal);
                 var bytes = Encoding.UTF8.GetBytes(body);
-                ctx.Response.StatusCode = status;
-                ctx.Response.ContentType = "application/json; charset=utf-8";
-                await ctx.Response.OutputStream.WriteAsync(bytes);
-                ctx.Response.Close();
+                // A POST with no length was already answered 411 by the listener: its response is
+                // closed, and serving goes on.
+                try
+                {
+                    ctx.Response.StatusCode = status;
+                    ctx.Response.ContentType = "application/json; charset=utf-8";
+                    await ctx.Response.OutputStream.WriteAsync(bytes);
+                    ctx.Response.Close();
+                }
+                catch (ObjectDisposedException) { }
             }
         });
         return listener;

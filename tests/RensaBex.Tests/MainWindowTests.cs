@@ -76,6 +76,9 @@ public class MainWindowTests
         TestSetup.Find<TextBox>(dialog, "TxtSiklet").Text = "-48";
         TestSetup.Find<Button>(dialog, "BtnSave").RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
         await edit;
+        win.UpdateLayout();
+        Assert.Contains(Avalonia.VisualTree.VisualExtensions.GetVisualDescendants(TestSetup.Find<DataGrid>(win, "AthleteGrid"))
+            .OfType<TextBlock>(), t => t.Text == "-48");
 
         vm.SearchText = "bursa";
         Assert.Equal("Can Eren", Assert.Single(vm.FilteredAthletes).AdSoyad);

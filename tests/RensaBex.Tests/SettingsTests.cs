@@ -15,6 +15,9 @@ public class SettingsTests
     [AvaloniaFact]
     public async Task Language_switch_changes_every_text_and_keeps_the_csv_groups()
     {
+        // Every main window view model of the earlier tests reloads on the switch too; with the
+        // AppDb's tables made first, their loads do not race to create them.
+        using (var db = new AppDb()) db.Database.EnsureCreated();
         var vm = new MainWindowViewModel(new LicenseService());
         await vm.LoadFileAsync(MainWindowTests.WriteCsv(MainWindowTests.Roster));
         vm.NavigateCommand.Execute("draw");

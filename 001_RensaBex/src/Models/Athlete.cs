@@ -1,15 +1,17 @@
+using CommunityToolkit.Mvvm.ComponentModel;
+
 namespace RensaBex.Models;
 
 /// <summary>
 /// One competitor as read from the roster CSV (AdSoyad;Kulup;Kategori;Siklet;Cinsiyet;CompetitorId).
-/// ServerId carries the CompetitorId column.
+/// ServerId carries the CompetitorId column. Changes notify, so the athlete list shows an edit.
 /// </summary>
-public class Athlete
+public partial class Athlete : ObservableObject
 {
-    public string AdSoyad  { get; set; } = "";
-    public string Kulup    { get; set; } = "";
-    public string Kategori { get; set; } = "";
-    public string Siklet   { get; set; } = "";
-    public string Cinsiyet { get; set; } = "";
-    public string ServerId { get; set; } = "";
+    [ObservableProperty] private string _adSoyad  = "";
+    [ObservableProperty] private string _kulup    = "";
+    [ObservableProperty] private string _kategori = "";
+    [ObservableProperty] private string _siklet   = "";
+    [ObservableProperty] private string _cinsiyet = "";
+    [ObservableProperty] private string _serverId = "";
 }

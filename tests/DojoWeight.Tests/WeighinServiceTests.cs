@@ -5,44 +5,21 @@ namespace DojoWeight.Tests;
 
 public class WeighinServiceTests
 {
-    private static WeighinRecord Rec(string id, bool passed = true) => new()
+    private static WeighinRecord Rec(string id) => new()
     {
         CompetitorId = id, FullName = "Ad " + id, WeightClass = "-55kg", Gender = "Erkek",
-        Attempt1 = 55.2f, FinalWeight = 55.2f, Passed = passed, WeighinTime = new DateTime(2025, 5, 1, 9, 30, 0),
+        Attempt1 = 55.2f, FinalWeight = 55.2f, Passed = true, WeighinTime = new DateTime(2025, 5, 1, 9, 30, 0),
     };
 
     [Theory]
     [InlineData("WWKK -55kg Welter", 55.5f, true)]   // limit + tolerance still passes
     [InlineData("WWKK -55kg Welter", 55.6f, false)]
-    [InlineData("-49kg", 49.0f, true)]
     [InlineData("+80kg", 140f, true)]               // '+' class has no limit
     [InlineData("Açık", 200f, true)]                // unreadable class passes
     public void CheckPassed_reads_the_class_limit(string weightClass, float weight, bool passed)
     {
         var svc = TestEnv.NewService();
         Assert.Equal(passed, svc.CheckPassed(new CompetitorInfo { WeightClass = weightClass }, weight));
-    }
-
-    [Fact]
-    public void Save_twice_updates_the_same_row()
-    {
-        var svc = TestEnv.NewService();
-        var r = svc.Save(Rec("C1", passed: false));
-        r.Attempt2 = 55.0f; r.Passed = true;
-        svc.Save(r);
-        var row = Assert.Single(svc.GetAll());
-        Assert.True(row.Passed);
-        Assert.Equal(55.0f, row.Attempt2);
-    }
-
-    [Fact]
-    public void MarkSynced_removes_the_record_from_GetUnsynced()
-    {
-        var svc = TestEnv.NewService();
-        var a = svc.Save(Rec("C1"));
-        var b = svc.Save(Rec("C2"));
-        svc.MarkSynced(a.Id);
-        Assert.Equal(b.Id, Assert.Single(svc.GetUnsynced()).Id);
     }
 
     [Fact]

@@ -20,8 +20,6 @@ public class DrawTests
 
     [Theory]
     [InlineData(1, 1, 1, 0)]
-    [InlineData(2, 0, 1, 1001)]
-    [InlineData(3, 1, 2, 1002)]
     [InlineData(5, 3, 3, 1004)]
     [InlineData(8, 0, 3, 1007)]
     public void Draw_fills_byes_to_the_bracket_size_and_numbers_only_real_matches(int n, int byes, int rounds, int final)

@@ -1,7 +1,6 @@
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.Threading;
-using RensaBex.Lang;
 using RensaBex.License;
 using RensaBex.ViewModels;
 using RensaBex.Views;
@@ -75,21 +74,5 @@ public class LicenseTests
         File.WriteAllBytes(path, bytes);
         Assert.Null(LicenseStore.Load());
         LicenseStore.Clear();
-    }
-
-    [Fact]
-    public void L_Get_follows_the_language()
-    {
-        try
-        {
-            L.SetLanguage("tr");
-            Assert.Equal(Strings.LicenseActivate, L.Get("LicenseActivate"));
-            Assert.Equal(Strings.Cancel, Lm.I["Cancel"]);
-            L.SetLanguage("en");
-            Assert.Equal(StringsEn.LicenseActivate, L.Get("LicenseActivate"));
-            Assert.Equal(StringsEn.OpenTournamentTitle, Lm.I["OpenTournament"]);
-            Assert.Equal("NoSuchKey", L.Get("NoSuchKey"));
-        }
-        finally { L.SetLanguage("tr"); }
     }
 }

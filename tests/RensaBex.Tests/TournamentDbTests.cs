@@ -24,7 +24,7 @@ public class TournamentDbTests
         return r;
     }
 
-    /// <summary>Pumps the UI thread until ok() holds (the saves run on unawaited tasks).</summary>
+    /// <summary>Runs one query on a new context of the open tournament database.</summary>
     private static T Db<T>(Func<Models.Db.RensaBexDbContext, T> q)
     {
         using var db = DatabaseService.CreateContext();

@@ -152,10 +152,10 @@ public static class TournamentBuilder
     public static void ResetWinner(TGroup grp, int matchNo)
     {
         var nd = grp.Get(matchNo);
-        var next = nd is { NextMatchNo: > 0 } ? grp.Get(nd.NextMatchNo) : null;
-        if (nd is null || nd.IsVirtual || !nd.IsPlayed || next is { IsPlayed: true }) return;
+        if (nd is null || !CanReset(grp, nd)) return;
         nd.IsPlayed = false;
         nd.Winner   = "";
+        var next = nd.NextMatchNo > 0 ? grp.Get(nd.NextMatchNo) : null;
         if (next is not null)
         {
             if (FeedsBlue(grp, nd)) { next.BlueAd = null; next.BlueKulup = null; }
@@ -163,6 +163,10 @@ public static class TournamentBuilder
         }
         UpdatePodium(grp);
     }
+
+    /// <summary>A played real match can be taken back while its next match is not played.</summary>
+    public static bool CanReset(TGroup grp, TNode nd) =>
+        !nd.IsVirtual && nd.IsPlayed && (nd.NextMatchNo == 0 || grp.Get(nd.NextMatchNo) is { IsPlayed: false });
 
     private static void Carry(TGroup grp, TNode from, TNode next)
     {

@@ -17,7 +17,7 @@ public partial class MatchManageDialog : Window
         RedName.Text = $"{L.Get("ColRed")}: {node.RedAd ?? "—"} {(string.IsNullOrEmpty(node.RedKulup) ? "" : $"({node.RedKulup})")}";
         WinnerInfo.Text = node.IsPlayed ? $"{L.Get("WinnerLabel")}: {(node.Winner == "BLUE" ? node.BlueAd : node.RedAd)}" : "";
         BtnBlue.IsEnabled = BtnRed.IsEnabled = node.BlueAd != null && node.RedAd != null && !node.IsPlayed;
-        BtnReset.IsEnabled = node.IsPlayed && (node.NextMatchNo == 0 || grp.Get(node.NextMatchNo) is { IsPlayed: false });
+        BtnReset.IsEnabled = Services.TournamentBuilder.CanReset(grp, node);
         BtnBlue.Click   += (_, _) => Close(WinnerAction.BlueWins);
         BtnRed.Click    += (_, _) => Close(WinnerAction.RedWins);
         BtnReset.Click  += (_, _) => Close(WinnerAction.Reset);

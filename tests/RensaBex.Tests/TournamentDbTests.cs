@@ -74,11 +74,15 @@ public class TournamentDbTests
         Assert.Contains(first.BlueAd, new[] { next.BlueAd, next.RedAd });
         Assert.Equal(first.BlueAd, DbMatch(first.MatchNo).Winner!.FullName);
 
-        // The reopened brackets take the Bridge's results too.
+        // The reopened brackets take the Bridge's results too, and the tournament database keeps them.
         var other = g.Nodes.Single(n => n.Round == 0 && !n.IsVirtual && !n.IsPlayed);
         var res = Path.Combine(Directory.CreateDirectory(TournamentExportService.BridgeDir).FullName, "results.json");
         File.WriteAllText(res, $"{{\"matchNo\":\"{other.MatchNo}\",\"winner\":\"RED\"}}");
-        try { Assert.True(await TestSetup.Until(() => other.IsPlayed && other.Winner == "RED")); }
+        try
+        {
+            Assert.True(await TestSetup.Until(() => other.IsPlayed && other.Winner == "RED"));
+            Assert.True(await TestSetup.Until(() => DbMatch(other.MatchNo).Winner?.FullName == other.RedAd));
+        }
         finally { again.StopResultsPolling(); File.Delete(res); }
     }
 

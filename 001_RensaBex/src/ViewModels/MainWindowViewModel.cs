@@ -597,6 +597,13 @@ public partial class MainWindowViewModel : ViewModelBase
                 if (node.IsPlayed) return; // already done
 
                 TournamentBuilder.SetWinner(grp, node.MatchNo, blueWins);
+                if (_activeEventId > 0)
+                {
+                    var evId    = _activeEventId;
+                    var state   = _tournamentState;
+                    var matchNo = node.MatchNo;
+                    _ = Task.Run(() => _matchService.SaveMatchResult(evId, matchNo, blueWins, state));
+                }
                 TournamentExportService.ExportMatchOrderCsv(_tournamentState);
                 CurrentGroup = grp;
                 BracketReady?.Invoke(grp);

@@ -24,6 +24,9 @@ public partial class App : Application
     /// <summary>The startup language, handed to the deferred language check of each main window.</summary>
     private static string _initialLang = "";
 
+    /// <summary>The background database migration; what reads the database waits for it.</summary>
+    private static Task _migration = Task.CompletedTask;
+
     /// <summary>
     /// Builds the startup window for desktop lifetimes. Database migration and the diagnostics run on
     /// thread-pool tasks, so creating the window does not wait on file access.
@@ -38,7 +41,7 @@ public partial class App : Application
 
             // NOTE: We DO NOT await MigrateDatabase() here. 
             // Running it asynchronously in the background prevents Avalonia from freezing if the DB file is locked.
-            _ = Task.Run(() => MigrateDatabase());
+            _migration = Task.Run(() => MigrateDatabase());
 
             // The startup language is captured here and handed to the deferred language check
             // below.
@@ -47,8 +50,9 @@ public partial class App : Application
             // The licence gate: the licence window, or the main window for a stored licence.
             desktop.MainWindow = BuildStartupWindow(desktop);
 
-            // Đẩy linh hoạt print process ra ngoài Background Thread bằng Task.Run để không kẹt Dispatcher UI (Render bôi đen Form)
-            _ = System.Threading.Tasks.Task.Run(() => PrintInitialDiagnostics());
+            // The diagnostics run on a pool thread once the migration is done, so they never hold
+            // up the UI dispatcher and see the chosen database folder.
+            _ = _migration.ContinueWith(_ => PrintInitialDiagnostics());
         }
         catch (Exception ex)
         {
@@ -66,10 +70,10 @@ public partial class App : Application
     private static void ScheduleMainWindowRefresh(MainWindow mainWindow)
     {
             var initialLang = _initialLang;
-            // Posted at Background priority, so it runs after higher-priority work such as
-            // layout and render. The DataContext check skips the calls if the context was
-            // replaced in the meantime.
-            _ = Dispatcher.UIThread.InvokeAsync(() => 
+            // Posted once the migration has chosen the database folder, at Background priority, so
+            // it runs after higher-priority work such as layout and render. The DataContext check
+            // skips the calls if the context was replaced in the meantime.
+            _ = _migration.ContinueWith(_ => Dispatcher.UIThread.InvokeAsync(() => 
             {
                 if (mainWindow.DataContext is MainWindowViewModel vm)
                 {
@@ -77,7 +81,7 @@ public partial class App : Application
                     vm.UpdateFooterStatus();
                     vm.PerformLanguageCheckIfOnline(initialLang);
                 }
-            }, Avalonia.Threading.DispatcherPriority.Background);
+            }, Avalonia.Threading.DispatcherPriority.Background));
     }
 
     /// <summary>
@@ -166,11 +170,12 @@ public partial class App : Application
         catch { }
 
         // 4. Đẩy được file tournament.db đang nằm thừa ở thư mục ngoài App về lại AppData, rồi xoá file cũ ngoài
+        // Step 5 reads both: the local database that is not safe to move stays where it is.
+        var sourceLocalDbPath = Path.Combine(currentBaseDir, "tournament.db");
+        bool safeToMove = true;
         try
         {
-            var sourceLocalDbPath = Path.Combine(currentBaseDir, "tournament.db");
             var configFile = Path.Combine(dojoDdrawAppDataDir, "db_path.conf");
-            bool safeToMove = true;
             
             // The local copy is moved only when no override points elsewhere. An empty config
             // keeps the move allowed. A path GetFullPath rejects throws into the outer catch and
@@ -197,6 +202,8 @@ public partial class App : Application
                 if (!File.Exists(officialDbPath))
                 {
                     File.Copy(sourceLocalDbPath, officialDbPath);
+                    // Its write-ahead log goes along, or the changes not yet checkpointed are lost.
+                    if (File.Exists(sourceLocalDbPath + "-wal")) File.Copy(sourceLocalDbPath + "-wal", officialDbPath + "-wal");
                     var sMess = isDebug ? LocalizationManager.Instance["DbMigratedEng"] : LocalizationManager.Instance["DbMigratedEng"];
                     
                     if (OperatingSystem.IsMacOS())
@@ -232,23 +239,26 @@ public partial class App : Application
                         // The pattern matches tournament.db together with its -wal and -shm files.
                         // Each is handled separately.
                         var files = System.IO.Directory.GetFiles(dir, "*.db*");
+                        // Read once before the scan, so one database's files all take the same branch.
+                        bool officialExisted = File.Exists(officialDbPath);
                         foreach (var f in files)
                         {
-                            // Tuyệt đối không xóa nhầm file database nằm trong thư mục chính chủ!
-                            if (Path.GetFullPath(f) != Path.GetFullPath(officialDbPath))
+                            // Tuyệt đối không xóa nhầm file database nằm trong thư mục chính chủ! (with its -wal and -shm)
+                            if (!Path.GetFullPath(f).StartsWith(Path.GetFullPath(officialDbPath)))
                             {
                                 // FF: Chỉ thu phục các file tournament.db bị rác ở cặp thư mục FFreeEng/FFreeDbgEng
                                 bool isFFEngSuffix = dir.EndsWith("FFreeEng") || dir.EndsWith("FFreeDbgEng");
                                 // In folders ending FffreeEng or FFreeDbgEng, each file is copied
-                                // to the official path, or into LegacyDbBak once that path exists,
+                                // under its own name beside the official database, or into
+                                // LegacyDbBak when an official database was there before the scan,
                                 // and then deleted.
                                 if (isFFEngSuffix)
                                 {
-                                    var destPath = officialDbPath;
+                                    var destPath = Path.Combine(officialDir, Path.GetFileName(f));
                                     
                                     try 
                                     {
-                                        if (File.Exists(destPath))
+                                        if (officialExisted)
                                         {
                                             var backupDir = Path.Combine(officialDir, "LegacyDbBak");
                                             Directory.CreateDirectory(backupDir);
@@ -269,8 +279,8 @@ public partial class App : Application
                                         }
                                         else
                                         {
-                                            // After this copy the official file exists, so every
-                                            // later file in the scan takes the backup branch.
+                                            // tournament.db and its -wal land together as the
+                                            // official database.
                                             File.Copy(f, destPath);
                                             var sMessNew = LocalizationManager.Instance["DbMigratedEng"];
                                             
@@ -291,7 +301,9 @@ public partial class App : Application
                                     continue; // Yêu cầu giữ lại các file .db này, không bị xóa đi ở bước phía dưới
                                 }
                                 
-                                // Files in other folders are deleted without a copy.
+                                // Files in other folders are deleted without a copy, but for the
+                                // local database step 4 kept because an override points elsewhere.
+                                if (!safeToMove && f.StartsWith(sourceLocalDbPath)) continue;
                                 File.Delete(f);
                             }
                         }

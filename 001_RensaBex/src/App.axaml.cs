@@ -22,7 +22,7 @@ public partial class App : Avalonia.Application
     public static IServiceProvider Services { get; private set; } = null!;
 
     // ── Theme helpers ────────────────────────────────────────────────────────
-    public static bool IsDarkTheme => Current?.RequestedThemeVariant != ThemeVariant.Light;
+    public static bool IsDarkTheme => Current?.ActualThemeVariant == ThemeVariant.Dark;
     public static event Action? ThemeChanged;
 
     /// <summary>

@@ -45,11 +45,9 @@ sealed class Program
         // without a platform loop.
         builder.AfterSetup(_ => Dispatcher.UIThread.UnhandledException += (_, e) =>
         {
-            // Marking these handled keeps the dispatcher running. Any other exception stays
-            // unhandled.
-            if (e.Exception is COMException ||
-                e.Exception is UnauthorizedAccessException ||
-                e.Exception.StackTrace?.Contains("WebView") == true)
+            // Marking these handled keeps the dispatcher running. Any other exception, a COM or
+            // access error elsewhere too, stays unhandled.
+            if (e.Exception.StackTrace?.Contains("WebView") == true)
                 e.Handled = true;
         });
 

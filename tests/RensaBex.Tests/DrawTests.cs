@@ -104,12 +104,15 @@ public class DrawTests
         File.WriteAllText(Csv, sb.ToString(), new UTF8Encoding(true));
     }
 
-    private static async Task<(MainWindowViewModel vm, TournamentState st)> MainDraw()
+    private static async Task<(MainWindowViewModel vm, TournamentState st)> MainDraw(MainWindowViewModel? vm = null)
     {
-        WriteCsv();
-        var vm = new MainWindowViewModel(new RensaBex.License.LicenseService());
-        await vm.LoadFileAsync(Csv);
-        vm.DrawSetupRequested += () => Task.FromResult((true, 2, "T", "01.01.2027", ""));
+        if (vm is null)
+        {
+            WriteCsv();
+            vm = new MainWindowViewModel(new RensaBex.License.LicenseService());
+            await vm.LoadFileAsync(Csv);
+            vm.DrawSetupRequested += () => Task.FromResult((true, 2, "T", "01.01.2027", ""));
+        }
         await vm.GenerateDrawCommand.ExecuteAsync(null);
         vm.StopResultsPolling();
         var st = (TournamentState)typeof(MainWindowViewModel)
@@ -170,14 +173,20 @@ public class DrawTests
         var n = st.Groups["E | Senior | -68"].Get(1001)!;
         var res = Path.Combine(Directory.CreateDirectory(TournamentExportService.BridgeDir).FullName, "results.json");
         File.WriteAllText(res, "{\"matchNo\":\"1001\",\"winner\":\"RED\"}");
+        void Tick() => typeof(MainWindowViewModel).GetMethod("OnResultTick", BindingFlags.NonPublic | BindingFlags.Instance)!
+            .Invoke(vm, new object?[] { null, EventArgs.Empty });
         try
         {
-            typeof(MainWindowViewModel).GetMethod("OnResultTick", BindingFlags.NonPublic | BindingFlags.Instance)!
-                .Invoke(vm, new object?[] { null, EventArgs.Empty });
+            Tick();
             Assert.Equal((true, "RED"), (n.IsPlayed, n.Winner));
             var next = st.Groups["E | Senior | -68"].Get(n.NextMatchNo)!;
             Assert.Contains(n.RedAd, new[] { next.BlueAd, next.RedAd });
             Assert.Contains("1001", vm.StatusText);
+
+            // A new draw does not take the earlier draw's result that is still in the file.
+            var (_, st2) = await MainDraw(vm);
+            Tick();
+            Assert.False(st2.Groups["E | Senior | -68"].Get(1001)!.IsPlayed);
         }
         finally { File.Delete(res); }
     }

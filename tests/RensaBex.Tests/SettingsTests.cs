@@ -104,6 +104,35 @@ public class SettingsTests
     }
 
     [AvaloniaFact]
+    public void Start_migration_keeps_the_database_files_beside_the_program_when_the_config_names_a_folder()
+    {
+        var conf = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "RensaBex", "db_path.conf");
+        var exeDir = AppContext.BaseDirectory;
+        var files = new[] { "tournament.db", "tournament.db-wal" }.Select(f => Path.Combine(exeDir, f)).ToArray();
+        var before = Path.GetDirectoryName(AppDb.DbPath)!;
+        var migrate = typeof(App).GetMethod("MigrateDatabase", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!;
+        try
+        {
+            // The config names another folder, then the program's own folder (the live database and its WAL).
+            foreach (var dir in new[] { Directory.CreateDirectory(Path.Combine(TestSetup.Home, "db-" + Guid.NewGuid())).FullName, exeDir })
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(conf)!);
+                File.WriteAllText(conf, dir);
+                foreach (var f in files) File.WriteAllText(f, "data");
+                migrate.Invoke(Avalonia.Application.Current, null);
+                Assert.All(files, f => Assert.True(File.Exists(f), f));
+                Assert.Equal(Path.Combine(dir, "tournament.db"), AppDb.DbPath);
+            }
+        }
+        finally
+        {
+            File.Delete(conf);
+            foreach (var f in files) File.Delete(f);
+            AppDb.ApplyDatabasePathOverride(before);
+        }
+    }
+
+    [AvaloniaFact]
     public async Task Update_check_shows_the_banner_for_a_newer_version_only()
     {
         var vm = new MainWindowViewModel(new LicenseService());

@@ -63,8 +63,11 @@ public class TournamentDbTests
         var first = vm.CurrentGroup!.Nodes.Where(n => !n.IsVirtual).MinBy(n => n.MatchNo)!;
         var again = new MainWindowViewModel(new LicenseService());
         again.OpenTournamentRequested += () => Task.FromResult<string?>(path);
+        var offUi = false;
+        again.PropertyChanged += (_, e) => offUi |= e.PropertyName == nameof(again.TournamentName) && !Dispatcher.UIThread.CheckAccess();
         await again.OpenTournamentCommand.ExecuteAsync(null);
         Assert.True(await TestSetup.Until(() => again.HasResult));
+        Assert.Equal(("Kupa", false), (again.TournamentName, offUi));   // bound values change on the UI thread
         Assert.Equal(vm.Athletes.Select(a => (a.AdSoyad, a.Kulup, a.Kategori, a.Siklet, a.Cinsiyet, a.ServerId)),
             again.Athletes.Select(a => (a.AdSoyad, a.Kulup, a.Kategori, a.Siklet, a.Cinsiyet, a.ServerId)));
         var g = again.CurrentGroup!;
@@ -97,6 +100,19 @@ public class TournamentDbTests
         var snap = MatchService.DeserializeGroup(Db(db => db.Categories.Single(c => c.Name == Small).BracketSnapshot!))!;
         Assert.False(snap.Get(no)!.IsPlayed);
         Assert.Equal("", snap.First);
+    }
+
+    [AvaloniaFact]
+    public async Task Csv_load_reports_an_import_into_the_open_tournament_that_fails()
+    {
+        var vm = new MainWindowViewModel(new LicenseService());
+        NewTournamentResult? made = null;
+        vm.NewTournamentRequested += () => Task.FromResult(made = Create(new NewTournamentViewModel { Name = "Kayıp" }));
+        await vm.NewTournamentCommand.ExecuteAsync(null);
+        File.Delete(made!.DbPath);   // the tournament's file is gone: the import finds no tables
+        Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
+        await vm.LoadFileAsync(MainWindowTests.WriteCsv(MainWindowTests.Roster));
+        Assert.StartsWith("Hata:", vm.StatusText);
     }
 
     [Fact]

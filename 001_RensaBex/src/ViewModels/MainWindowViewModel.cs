@@ -532,10 +532,11 @@ public partial class MainWindowViewModel : ViewModelBase
     public void StartResultsPolling()
     {
         _resultTimer?.Stop();
-        // Clearing both markers makes the first tick read results.json again; a match that is
-        // already played is skipped there, so an old file does not apply twice.
+        // The results file as it stands belongs to the earlier brackets: only a later write is
+        // read, so an old result never lands on a same-numbered match of the new draw.
+        var results = Path.Combine(TournamentExportService.BridgeDir, "results.json");
         _lastResultJson = "";
-        _lastResultMod  = DateTime.MinValue;
+        _lastResultMod  = File.Exists(results) ? File.GetLastWriteTime(results) : DateTime.MinValue;
         // DispatcherTimer raises Tick on the UI thread, so OnResultTick can set bound properties
         // and raise view events directly.
         _resultTimer = new Avalonia.Threading.DispatcherTimer
@@ -563,9 +564,11 @@ public partial class MainWindowViewModel : ViewModelBase
             // content check then ignores rewrites that carry the same result.
             var mod = File.GetLastWriteTime(path);
             if (mod == _lastResultMod) return;
-            _lastResultMod = mod;
 
+            // The write time is kept only once the read succeeds, so a file still locked by the
+            // writer is read again on the next tick.
             var json = File.ReadAllText(path, System.Text.Encoding.UTF8);
+            _lastResultMod = mod;
             if (json == _lastResultJson) return;
             _lastResultJson = json;
 
@@ -846,10 +849,6 @@ public partial class MainWindowViewModel : ViewModelBase
         if (ev is null) return;
 
         _activeEventId  = ev.Id;
-        TournamentName  = ev.Name;
-        TournamentDate  = ev.StartDate.ToString("dd MMMM yyyy");
-        CourtCount      = ev.CourtCount;
-        LogoPath        = ev.LogoPath ?? "";
 
         // Load athletes
         var dbAthletes = db.Athletes.Where(a => a.EventId == ev.Id).OrderBy(a => a.Id).ToList();
@@ -869,10 +868,14 @@ public partial class MainWindowViewModel : ViewModelBase
             .Select(c => c.BracketSnapshot!)
             .ToList();
 
-        // This method runs on a pool thread, so rebuilding the bound collections is posted to the
-        // UI thread.
+        // This method runs on a pool thread, so the bound properties and collections are set on
+        // the UI thread.
         Dispatcher.UIThread.Post(() =>
         {
+            TournamentName  = ev.Name;
+            TournamentDate  = ev.StartDate.ToString("dd MMMM yyyy");
+            CourtCount      = ev.CourtCount;
+            LogoPath        = ev.LogoPath ?? "";
             FileLabel   = $"{ev.Name}  ({_rawAthletes.Count} sporcu)";
             HasAthletes = _rawAthletes.Count > 0;
             RebuildGroups();
@@ -922,18 +925,15 @@ public partial class MainWindowViewModel : ViewModelBase
         if (firstKey is not null) SelectedGroup = firstKey;
     }
 
+    /// <summary>A failure reaches LoadFileAsync, which reports it in the status line.</summary>
     private void ImportCsvToActiveTournament()
     {
-        try
-        {
-            // Imported athletes are attached to the first day of the event; with no days nothing
-            // is imported.
-            var days = _eventService.GetDays(_activeEventId);
-            if (days.Count == 0) return;
-            var dayId = days[0].Id;
-            _eventService.ImportFromCsv(_activeEventId, _lastCsvPath, dayId);
-        }
-        catch { }
+        // Imported athletes are attached to the first day of the event; with no days nothing
+        // is imported.
+        var days = _eventService.GetDays(_activeEventId);
+        if (days.Count == 0) return;
+        var dayId = days[0].Id;
+        _eventService.ImportFromCsv(_activeEventId, _lastCsvPath, dayId);
     }
 }
 

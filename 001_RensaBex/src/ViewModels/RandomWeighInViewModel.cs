@@ -158,10 +158,12 @@ namespace RensaBex.ViewModels
             int c = string.Compare(a.Kategori, b.Kategori, StringComparison.OrdinalIgnoreCase);
             if (c != 0) return c;
             // A weight that does not parse as an integer counts as 0, so such classes sort before
-            // numeric ones and then fall back to name order.
+            // numeric ones, by their text, so that each class stays together; then name order.
             int.TryParse(a.Siklet, out int sa);
             int.TryParse(b.Siklet, out int sb);
             if (sa != sb) return sa.CompareTo(sb);
+            c = string.Compare(a.Siklet, b.Siklet, StringComparison.OrdinalIgnoreCase);
+            if (c != 0) return c;
             return string.Compare(a.AdSoyad, b.AdSoyad, StringComparison.OrdinalIgnoreCase);
         }
 

@@ -64,6 +64,17 @@ public class BridgeServiceTests : IDisposable
             Assert.DoesNotContain(true, _states);
         }
         finally { blocker.Stop(); }
+
+        // The TkStrike UDP port taken: the same error, no start.
+        TestEnv.Configure();
+        lock (_log) _log.Clear();
+        using (new UdpClient(AppConfig.Instance.UdpEventPort))
+        {
+            _bs.Start();
+            Assert.False(_bs.IsRunning);
+            Assert.True(Logged("[ERROR] Servis başlatılamadı"));
+            Assert.DoesNotContain(true, _states);
+        }
     }
 
     [Fact]

@@ -44,8 +44,9 @@ public class CsvWatcher : IDisposable
                 var mt = File.GetLastWriteTime(compPath);
                 if (mt != _lastCompMod)
                 {
-                    _lastCompMod = mt;
+                    // Kept after the load: a file still locked is loaded again on the next check.
                     _loader.LoadCompetitors(compPath);
+                    _lastCompMod = mt;
                     OnReloaded?.Invoke($"[INFO] Sporcu listesi güncellendi: {_loader.Competitors.Count} sporcu");
                 }
             }

@@ -23,15 +23,16 @@ public class UdpEventServer
     public void Start()
     {
         _cts = new CancellationTokenSource();
-        _ = ListenAsync(_cts.Token);
+        // Bound here, so a port in use throws to the caller instead of faulting the listen task.
+        _ = ListenAsync(new UdpClient(_port), _cts.Token);
         LogMessage?.Invoke($"[UDP] TkStrike UDP Event Listener başlatıldı — port {_port}");
     }
 
     public void Stop() => _cts?.Cancel();
 
-    private async Task ListenAsync(CancellationToken ct)
+    private async Task ListenAsync(UdpClient client, CancellationToken ct)
     {
-        using var udp = new UdpClient(_port);
+        using var udp = client;
         while (!ct.IsCancellationRequested)
         {
             try

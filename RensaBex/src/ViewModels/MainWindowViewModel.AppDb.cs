@@ -19,9 +19,6 @@ namespace RensaBex.ViewModels;
 
 public partial class MainWindowViewModel
 {
-    // Courts, SelectedCourt, Groups, SelectedGroup and the Is*Active states are declared once,
-    // in MainWindowViewModel.cs.
-
     public MainWindowViewModel()
     {
         // Weak registration, so the messenger does not keep this view model alive. Every language

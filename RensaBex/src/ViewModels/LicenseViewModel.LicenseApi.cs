@@ -22,8 +22,8 @@ public partial class LicenseViewModel
     /// </summary>
     private static readonly HttpClient _client = new HttpClient { Timeout = TimeSpan.FromSeconds(15) };
 
-    // The tab, key, demo and status fields are declared once, in LicenseViewModel.cs. These two
-    // commands post to ApiBaseUrl and keep their own names beside the view's Activate/StartDemo.
+    // These two commands post to ApiBaseUrl and keep their own names beside the view's
+    // Activate/StartDemo.
     private AsyncRelayCommand? _activateAsyncCommand, _startDemoAsyncCommand;
     public IAsyncRelayCommand ActivateAsyncCommand => _activateAsyncCommand ??= new(ActivateAsync, CanActivate);
     public IAsyncRelayCommand StartDemoAsyncCommand => _startDemoAsyncCommand ??= new(StartDemoAsync, CanActivateDemo);

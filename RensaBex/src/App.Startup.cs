@@ -248,7 +248,7 @@ public partial class App : Application
                             {
                                 // FF: Chỉ thu phục các file tournament.db bị rác ở cặp thư mục FFreeEng/FFreeDbgEng
                                 bool isFFEngSuffix = dir.EndsWith("FFreeEng") || dir.EndsWith("FFreeDbgEng");
-                                // In folders ending FffreeEng or FFreeDbgEng, each file is copied
+                                // In folders ending FFreeEng or FFreeDbgEng, each file is copied
                                 // under its own name beside the official database, or into
                                 // LegacyDbBak when an official database was there before the scan,
                                 // and then deleted.
@@ -319,7 +319,7 @@ public partial class App : Application
         Models.AppDb.ApplyDatabasePathOverride(officialDir);
         
         // 6. Đảm bảo Radio buttons thiết lập giao diện luôn đồng bộ chính xác
-        RensaBex.Lang.LocalizationManager.Instance.SyncRadioButtons();
+        RensaBex.Lang.LocalizationManager.Instance.SyncSelectedLanguage();
     }
 
     /// <summary>
@@ -332,10 +332,9 @@ public partial class App : Application
 
         // Empty when GetDirectoryName returns null.
         string officialDir = System.IO.Path.GetDirectoryName(dbPathConfig.ActivePath) ?? "";
-        string sSidePrint = "APPDATA";
         var sMess = LocalizationManager.Instance["DbMigratedEng"];
         
-        string lineInfo = $"INFO: STORE PATH: {officialDir} (SOURCE: {sSidePrint})";
+        string lineInfo = $"INFO: STORE PATH: {officialDir} (SOURCE: APPDATA)";
         // The translated text may use {0} only. A higher placeholder makes string.Format throw,
         // because only one argument is given.
         System.Diagnostics.Debug.WriteLine(string.Format(sMess, lineInfo));

@@ -28,8 +28,7 @@ sealed class Program
             // Suppress WebView2/Monaco initialization warnings — app still works
             if (e.ExceptionObject is Exception ex)
             {
-                var msg = ex.Message;
-                if (!msg.Contains("WebView") &&
+                if (!ex.Message.Contains("WebView") &&
                     !(ex.HResult is unchecked((int)0x8007232B) or unchecked((int)0x800704C7)))
                 { /* real unhandled exception — let it crash */ }
             }

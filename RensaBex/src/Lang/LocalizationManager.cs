@@ -195,7 +195,7 @@ public partial class LocalizationManager : INotifyPropertyChanged
             // Since we use {Binding [Key]} with IndexerBinding, Avalonia listens to `PropertyChanged` with `Item[]`
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Item[]"));
         }
-        SyncRadioButtons();
+        SyncSelectedLanguage();
         if (!AvailableLanguages.Any(l => l.Code == "vi"))
         {
             AvailableLanguages.Add(new LanguageItem { Code = "vi", Name = "Tiếng Việt" });
@@ -206,7 +206,7 @@ public partial class LocalizationManager : INotifyPropertyChanged
     /// Sets SelectedLanguage to the entry whose code matches CurrentLanguage. Without a match, the
     /// selection is left as it is.
     /// </summary>
-    public void SyncRadioButtons()
+    public void SyncSelectedLanguage()
     {
         // Enforce SSOT for the UI selection during initialization or migrations
         var entry = AvailableLanguages.FirstOrDefault(l => l.Code == CurrentLanguage);

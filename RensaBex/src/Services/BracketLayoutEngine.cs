@@ -40,16 +40,16 @@ public static class BracketLayoutEngine
         var rightNodes = grp.Nodes.Where(n => !n.PosLeft && n.Round == 0).OrderBy(n => n.PosIdx).ToList();
 
         int lc = leftNodes.Count, rc = rightNodes.Count;
-        int icol = Math.Max(lc, rc);
+        int maxRows = Math.Max(lc, rc);
         // The canvas height is one extra unit beyond the first-round rows. For example, 4 rows
         // give 340.
-        double topY = icol * UnitH + UnitH;
+        double canvasH = maxRows * UnitH + UnitH;
         double canvasW = (2 * n + 1) * ColW + SlotW + 60; // extra margin
 
         // Centres the shorter half against the taller one. With 3 left and 4 right first-round
         // matches, the left half shifts down by 34.
-        double lOff = lc < icol ? (icol - lc) * UnitH / 2.0 : 0;
-        double rOff = rc < icol ? (icol - rc) * UnitH / 2.0 : 0;
+        double lOff = lc < maxRows ? (maxRows - lc) * UnitH / 2.0 : 0;
+        double rOff = rc < maxRows ? (maxRows - rc) * UnitH / 2.0 : 0;
 
         // Map MatchNo → centre Y for connector lines
         var matchCenterY = new Dictionary<int, double>();
@@ -93,19 +93,19 @@ public static class BracketLayoutEngine
             if (nd.MatchNo > 0) matchCenterY[nd.MatchNo] = cy;
         }
 
-        // Finals row at topY/2; move the final slot to the centre column n
+        // Finals row at canvasH/2; move the final slot to the centre column n
         if (grp.FinalMatchNo > 0)
         {
             var finalSlot = slots.FirstOrDefault(s => s.Node.MatchNo == grp.FinalMatchNo);
             if (finalSlot != null)
             {
-                double fy = topY / 2.0 - SlotH / 2.0;
+                double fy = canvasH / 2.0 - SlotH / 2.0;
                 int fi = slots.IndexOf(finalSlot);
                 // The slot is replaced at the same index, so the list order stays unchanged.
                 slots[fi] = finalSlot with { X = n * ColW, Y = fy };
                 // This must run before the connector loop so feeder lines aim at the final's moved
                 // centre, not its half-relative position.
-                matchCenterY[grp.FinalMatchNo] = topY / 2.0;
+                matchCenterY[grp.FinalMatchNo] = canvasH / 2.0;
             }
         }
 
@@ -144,6 +144,6 @@ public static class BracketLayoutEngine
             }
         }
 
-        return (slots, lines, canvasW, topY);
+        return (slots, lines, canvasW, canvasH);
     }
 }

@@ -34,7 +34,7 @@ public partial class MainWindowViewModel
         if (!NetworkInterface.GetIsNetworkAvailable()) return;
         var lm = LocalizationManager.Instance;
         lm.CurrentLanguage = initialLang;
-        lm.SyncRadioButtons();
+        lm.SyncSelectedLanguage();
     }
 
     // The settings page is made with the window, before the background licence check ends, so it

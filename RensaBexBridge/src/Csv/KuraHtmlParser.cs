@@ -85,14 +85,14 @@ public static class KuraHtmlParser
 
             // Kort segmentinden bracket etiketi
             string bracketLabel = "";
-            int mapKort = 0;
+            int segmentStart = 0;
             // Picks the segment with the largest start not above this match, e.g. starts 1 and 14
             // with match 20 give the segment at 14. A segment starting at 0 is never chosen,
-            // because mapKort starts at 0.
+            // because segmentStart starts at 0.
             foreach (var kv in kortSegments)
-                if (kv.Key <= matchNo && kv.Key > mapKort)
+                if (kv.Key <= matchNo && kv.Key > segmentStart)
                 {
-                    mapKort           = kv.Key;
+                    segmentStart           = kv.Key;
                     matNo             = kv.Value.Kort;
                     bracketLabel      = kv.Value.BracketLabel;
                 }
@@ -101,7 +101,7 @@ public static class KuraHtmlParser
             var away = Lookup(red, nameMap);
             // Without a segment label the bracket key is the first digit of the code, e.g. "3014"
             // gives "3".
-            string fazKey = string.IsNullOrEmpty(bracketLabel) ? matchNo.ToString().Substring(0, 1) : Slugify(bracketLabel);
+            string bracketKey = string.IsNullOrEmpty(bracketLabel) ? matchNo.ToString().Substring(0, 1) : Slugify(bracketLabel);
 
             result.Add(new MatchData
             {
@@ -111,7 +111,7 @@ public static class KuraHtmlParser
                 Phase             = "QF",
                 HomeCompetitorId  = home,
                 AwayCompetitorId  = away,
-                BracketId         = fazKey,
+                BracketId         = bracketKey,
             });
         }
 

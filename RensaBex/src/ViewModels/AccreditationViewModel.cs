@@ -147,7 +147,7 @@ namespace RensaBex.ViewModels
         {
             // The current choice is saved first because clearing KulupList can reset the bound
             // selection.
-            var behavior = SelectedKulup;
+            var previousKulup = SelectedKulup;
             KulupList.Clear();
             KulupList.Add("Tümü");
             // Blank club names are skipped. Duplicates are removed by exact string match, so
@@ -157,7 +157,7 @@ namespace RensaBex.ViewModels
             // Setting SelectedKulup fires OnSelectedKulupChanged, which filters again. If the
             // previous club no longer exists (deleted or renamed), the filter falls back to
             // "Tümü".
-            SelectedKulup = KulupList.Contains(behavior) ? behavior : "Tümü";
+            SelectedKulup = KulupList.Contains(previousKulup) ? previousKulup : "Tümü";
         }
 
         private void UpdateStatus()

@@ -95,13 +95,13 @@ public partial class DrawPageViewModel : ViewModelBase
         StatusText = "";
         try
         {
-            var draws = DrawService.MakeRandomDraw(SelectedGroup.Athletes, 0);
+            var matches = DrawService.MakeRandomDraw(SelectedGroup.Athletes, 0);
 
             string key      = SelectedGroup.Key;
             // The builder is given only the selected group, under its display key.
-            var    opts     = new Dictionary<string, int> { { key, 1 } };
-            var    grouped  = new Dictionary<string, List<Match>> { { key, draws } };
-            var    result   = TournamentBuilder.Build(grouped, opts);
+            var    courtAssign = new Dictionary<string, int> { { key, 1 } };
+            var    draw        = new Dictionary<string, List<Match>> { { key, matches } };
+            var    result      = TournamentBuilder.Build(draw, courtAssign);
 
             // On this early return, the previous CurrentGroup and MatchRows are left unchanged.
             if (!result.Groups.TryGetValue(key, out var tGroup))

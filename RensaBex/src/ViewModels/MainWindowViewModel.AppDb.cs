@@ -49,17 +49,17 @@ public partial class MainWindowViewModel
 
     public void UpdateFooterStatus()
     {
-        var db = Models.AppDb.GetDiagnosticPaths();
+        var paths = Models.AppDb.GetDiagnosticPaths();
         var lm = LocalizationManager.Instance;
         
         // 1. Hide completely if there are no database files yet (fresh install)
-        if (string.IsNullOrEmpty(db.ActivePath))
+        if (string.IsNullOrEmpty(paths.ActivePath))
         {
             FooterStatus = "";
             return;
         }
         
-        var currentDir = Path.GetDirectoryName(db.ActivePath);
+        var currentDir = Path.GetDirectoryName(paths.ActivePath);
         if (string.IsNullOrEmpty(currentDir))
         {
             FooterStatus = "";
@@ -170,13 +170,13 @@ public partial class MainWindowViewModel
     {
         Dispatcher.UIThread.Post(() =>
         {
-            var itCurrent = (Avalonia.Application.Current?.ApplicationLifetime as IClassicDesktopStyleApplicationLifetime)?.MainWindow;
-            var itLogBox = itCurrent?.FindControl<TextBox>("LogBox");
-            if (itCurrent != null && itLogBox != null)
+            var mainWindow = (Avalonia.Application.Current?.ApplicationLifetime as IClassicDesktopStyleApplicationLifetime)?.MainWindow;
+            var logBox = mainWindow?.FindControl<TextBox>("LogBox");
+            if (mainWindow != null && logBox != null)
             {
                 var ts = DateTime.Now.ToString("HH:mm:ss");
-                itLogBox.Text += $"[{ts}] {textContent}\n";
-                itLogBox.CaretIndex = itLogBox.Text?.Length ?? 0;
+                logBox.Text += $"[{ts}] {textContent}\n";
+                logBox.CaretIndex = logBox.Text?.Length ?? 0;
             }
         });
     }

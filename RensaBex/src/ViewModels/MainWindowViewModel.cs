@@ -251,7 +251,7 @@ public partial class MainWindowViewModel : ViewModelBase
         // An empty or blank search shows every athlete; otherwise name, club or category must
         // contain the text, ignoring case.
         IReadOnlyList<Models.Athlete> src = string.IsNullOrEmpty(q)
-            ? (IReadOnlyList<Models.Athlete>)Athletes
+            ? Athletes
             : Athletes.Where(a =>
                 a.AdSoyad.Contains(q, StringComparison.OrdinalIgnoreCase) ||
                 a.Kulup.Contains(q, StringComparison.OrdinalIgnoreCase) ||
@@ -497,9 +497,7 @@ public partial class MainWindowViewModel : ViewModelBase
         if (_activeEventId > 0)
         {
             var evId    = _activeEventId;
-            // Captured so the background reset and snapshot update refer to this group.
-            var grpCopy = grp;
-            _ = Task.Run(() => { _matchService.ResetMatchResult(evId, matchNo); _matchService.UpdateBracketSnapshot(evId, grpCopy.GroupKey, grpCopy); });
+            _ = Task.Run(() => { _matchService.ResetMatchResult(evId, matchNo); _matchService.UpdateBracketSnapshot(evId, grp.GroupKey, grp); });
         }
         if (_tournamentState is not null)
             TournamentExportService.ExportMatchOrderCsv(_tournamentState);

@@ -92,7 +92,7 @@ public static class KuraHtmlParser
             foreach (var kv in kortSegments)
                 if (kv.Key <= matchNo && kv.Key > segmentStart)
                 {
-                    segmentStart           = kv.Key;
+                    segmentStart      = kv.Key;
                     matNo             = kv.Value.Kort;
                     bracketLabel      = kv.Value.BracketLabel;
                 }

@@ -204,7 +204,7 @@ public partial class App : Application
                     File.Copy(sourceLocalDbPath, officialDbPath);
                     // Its write-ahead log goes along, or the changes not yet checkpointed are lost.
                     if (File.Exists(sourceLocalDbPath + "-wal")) File.Copy(sourceLocalDbPath + "-wal", officialDbPath + "-wal");
-                    var sMess = isDebug ? LocalizationManager.Instance["DbMigratedEng"] : LocalizationManager.Instance["DbMigratedEng"];
+                    var sMess = LocalizationManager.Instance["DbMigratedEng"];
                     
                     if (OperatingSystem.IsMacOS())
                     {

@@ -403,9 +403,9 @@ public partial class MainWindowViewModel : ViewModelBase
 
         // Single elimination needs one match per athlete beyond the first, so the load is athletes
         // minus one, e.g. 8 athletes give 7 matches, 1 gives 0, and Max keeps an empty group at 0.
-        var n = new Dictionary<string, int>();
+        var matchLoad = new Dictionary<string, int>();
         foreach (var g in Groups)
-            n[g.Key] = Math.Max(0, g.AthleteCount - 1);
+            matchLoad[g.Key] = Math.Max(0, g.AthleteCount - 1);
 
         var keys = Groups.Select(g => g.Key).ToList();
 
@@ -414,7 +414,7 @@ public partial class MainWindowViewModel : ViewModelBase
         {
             int maxIdx = i;
             for (int j = i + 1; j < keys.Count; j++)
-                if (n[keys[j]] > n[keys[maxIdx]]) maxIdx = j;
+                if (matchLoad[keys[j]] > matchLoad[keys[maxIdx]]) maxIdx = j;
             if (maxIdx != i)
             { var tmp = keys[i]; keys[i] = keys[maxIdx]; keys[maxIdx] = tmp; }
         }
@@ -429,7 +429,7 @@ public partial class MainWindowViewModel : ViewModelBase
                 if (courtTotals[c] < courtTotals[best]) best = c;
 
             result[key]       = best;
-            courtTotals[best] += n[key];
+            courtTotals[best] += matchLoad[key];
         }
 
         return result;
